@@ -1,0 +1,20 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using StudentApp.Enums;
+using StudentApp.Helper;
+using StudentApp.Objects;
+using StudentApp.Services;
+namespace StudentApp.Views.Homework
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class HMDocumentIncomingView : ViewCell
+	{
+		public HMDocumentIncomingView ()
+		{
+			// Builds the compiled XAML layout, binding Author.Name, Text and TimeStampStr from
+			// BindingContext.
+			InitializeComponent();
+        }
+        
+    }
+}
