@@ -713,6 +713,8 @@ namespace StudentApp.DataAccess
                             break;
                     }
                 }
+                // VLE_SERVER_URL (see README) points the lookup at the local stand-in stubs/VleServer.
+                baseUrl = Environment.GetEnvironmentVariable("VLE_SERVER_URL") is string local ? local + "proxy/baseurl/vle/" : baseUrl;
                 
                 var client = new RestClient(baseUrl + schoolId);
                 // -1 disables the client timeout, so the lookup waits until the server or the

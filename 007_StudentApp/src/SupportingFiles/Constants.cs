@@ -192,7 +192,7 @@ namespace StudentApp.SupportingFiles
         public static string APP_CENTER_ANALYTICS_ANDROIDKEY = "android=<APP_CENTER_ANDROID_APP_SECRET>;";
         public static string APP_CENTER_ANALYTICS_IOSKEY = "ios=<APP_CENTER_IOS_APP_SECRET>;";
 
-        public static string MIS_BASE_URL = "https://mis.schoolportal.example/nucleus/api";
+        public static string MIS_BASE_URL = System.Environment.GetEnvironmentVariable("VLE_SERVER_URL") ?? "https://mis.schoolportal.example/nucleus/api";
         public static string NOTIFICATION_REGISTER = "api/v1/devices/register";
         public static string NOTIFICATION_UNREGISTER = "api/v1/devices/deregister";
         public static string NOTIFICATION_UPDATE = "api/v1/devices/update";
