@@ -1,0 +1,10 @@
+namespace StudentApp.Interfaces
+{
+    /// <summary>
+    /// Closes the on-screen keyboard.
+    /// </summary>
+    public interface IHideKeyBoard
+    {
+        void DismissKeyboard();
+    }
+}
