@@ -1,6 +1,5 @@
 namespace StudentApp.RestControllerCook
 {
-    using StudentApp.Components;
     using System;
     using System.Net.Http;
     using System.Net.Http.Headers;

@@ -1,7 +1,5 @@
 namespace StudentApp.RestControllerTeacher
 {
-    using StudentApp.Components;
-    using StudentApp.Models;
     using System;
     using System.Net.Http;
     using System.Net.Http.Headers;

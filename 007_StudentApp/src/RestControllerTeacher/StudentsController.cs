@@ -4,8 +4,6 @@ namespace StudentApp.RestControllerTeacher
     using System.Net.Http;
     using System.Net.Http.Headers;
     using System.Threading.Tasks;
-    using StudentApp.Components;
-    using StudentApp.Models;
 
     /// <summary>
     /// Fetches a class roster from GetStudentClass. The route name differs from the class name.

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using StudentApp.DTO;
 using StudentApp.RestController;
-using StudentApp.Tools;
 
 namespace StudentApp.StudentPages;
 

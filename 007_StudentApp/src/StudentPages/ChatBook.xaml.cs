@@ -1,6 +1,5 @@
 using Microcharts;
 using Microcharts.Maui;
-using Microcharts.Maui.StudentApp;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls.Compatibility;
 using Microsoft.Maui.Graphics;
@@ -8,7 +7,6 @@ using Newtonsoft.Json;
 using SkiaSharp;
 using StudentApp.RestController;
 using System.Collections.Generic;
-using static Microcharts.Maui.StudentApp.BubbleChart;
 
 namespace StudentApp.StudentPages;
 

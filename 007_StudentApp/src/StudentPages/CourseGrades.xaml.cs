@@ -33,7 +33,7 @@ public partial class CourseGrades : ContentPage
     public async void getGrades()
     {
         var controller = new GradesBookController();
-        var jsonData = await controller.GetAll();
+        var jsonData = await controller.GetAll(Convert.ToInt64(App.StudentId));
         // The response body is a JSON string that itself holds JSON, so it is deserialized twice;
         // a null inner string stops loading with the list left empty.
         var apiResult = JsonConvert.DeserializeObject<string>(jsonData);

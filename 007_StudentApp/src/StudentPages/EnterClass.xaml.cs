@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using StudentApp.RestController;
-using StudentApp.Services;
 using System.Linq;
 using Font = Microsoft.Maui.Font;
 

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PersianDatePickerMAUI;
 using StudentApp.RestController;
-using StudentApp.RestModel;
 
 namespace StudentApp.StudentPages;
 

@@ -1,4 +1,3 @@
-using RestApp;
 using StudentApp.DTO;
 using StudentApp.RestController;
 

@@ -1,6 +1,5 @@
 using Microcharts;
 using Newtonsoft.Json;
-using StudentApp.DataModels;
 using StudentApp.DTO;
 using StudentApp.RestController;
 using System;

@@ -8,7 +8,6 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using System.Linq;
 using Newtonsoft.Json;
-using StudentApp.ClassReference;
 
 
 namespace StudentApp.TeacherPages;

@@ -3,7 +3,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
 using Newtonsoft.Json;
 using StudentApp.RestControllerTeacher;
-using StudentApp.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

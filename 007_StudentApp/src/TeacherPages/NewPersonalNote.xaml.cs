@@ -4,7 +4,6 @@ using Microsoft.Maui.Controls.PlatformConfiguration;
 using PersianDatePickerMAUI.Controls;
 using Microcharts;
 using SkiaSharp;
-using SkiaSharp.Views.Maui;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using StudentApp.RestController;

@@ -86,7 +86,7 @@ public partial class PersonalNoteBook : ContentPage
         // Subscribe before pushing the prompt so the Yes/No result is caught when it closes; the
         // handler unsubscribes itself, so each click adds exactly one subscription.
         Application.Current.ModalPopping += HandleModalPopping;
-        MyModalPage = new StudentApp.NewDisplayAlert("حذف !", "آیا مطمئن هستید که می خواهید این یادداشت را حذف کنید؟", "بله", "خیر");
+        MyModalPage = new NewDisplayAlert("حذف !", "آیا مطمئن هستید که می خواهید این یادداشت را حذف کنید؟", "بله", "خیر");
         await Navigation.PushModalAsync(MyModalPage);
         ImageButton b = (ImageButton)sender;
         // The id is read after the prompt is pushed, but the user can only answer once it is

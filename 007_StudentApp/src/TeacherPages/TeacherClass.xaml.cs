@@ -1,6 +1,4 @@
 using Newtonsoft.Json;
-using StudentApp.Models;
-using StudentApp.RestControllerStudent;
 using StudentApp.RestControllerTeacher;
 
 namespace StudentApp.TeacherPages;

@@ -1,6 +1,4 @@
 using System.Net.Http.Headers;
-using Android.Provider;
-using Android.Telephony;
 using Newtonsoft.Json;
 using PersianDatePickerMAUI.Controls;
 

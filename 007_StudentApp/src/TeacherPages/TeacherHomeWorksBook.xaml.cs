@@ -1,8 +1,6 @@
 using System.Net;
 using System.Net.Http.Headers;
-using MyResources;
 using Newtonsoft.Json;
-using StudentApp.RestControllerStudent;
 using StudentApp.RestControllerTeacher;
 using System.Net.Http;
 using SkiaSharp;

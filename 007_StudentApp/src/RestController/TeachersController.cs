@@ -1,0 +1,41 @@
+namespace StudentApp.RestController;
+
+/// <summary>
+/// Fetches the teachers of a student, or the school staff for a teacher.
+/// </summary>
+internal class TeachersController
+{
+    #region MyMethods
+    /// <summary>
+    /// A null result means a non-success status; after an exception the result is an empty string,
+    /// so callers must tell the two apart.
+    /// </summary>
+    public async Task<string> GetAll(long UserId=0)
+    {
+         string content = "";
+        try
+        {
+            HttpClient cHttpClient = new HttpClient();
+            cHttpClient.BaseAddress = new Uri(App.AppSiteUrl);
+
+            cHttpClient.DefaultRequestHeaders.Accept.Clear();
+            cHttpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("Application/json"));
+
+            HttpResponseMessage cHttpResponseMessage = await cHttpClient.GetAsync("api/UserApp/GetTeachers?UserId=" + UserId);
+            if (cHttpResponseMessage.IsSuccessStatusCode)
+            {
+                content = await cHttpResponseMessage.Content.ReadAsStringAsync();
+                return content;
+			}
+            else
+			{
+				return null;
+			}
+		}
+        catch
+        {
+        }
+		return content;
+	}
+	#endregion
+}

@@ -1,0 +1,41 @@
+namespace StudentApp.RestControllerTeacher;
+
+/// <summary>
+/// Fetches and sends a teacher's office-share messages with another staff member; flag picks the action.
+/// </summary>
+internal class OfficeShareController
+{
+    #region MyMethods
+    /// <summary>
+    /// A null result means a non-success status; after an exception the result is an empty string,
+    /// so callers must tell the two apart.
+    /// </summary>
+    public async Task<string> GetAll(long TeacherId=0, long ReceiverId=0, int flag=0, string? Title=null, string? Message=null, string? File=null, int Id=0, int TeacherClassId=0)
+    {
+         string content = "";
+        try
+        {
+            HttpClient cHttpClient = new HttpClient();
+            cHttpClient.BaseAddress = new Uri(App.AppSiteUrl);
+
+            cHttpClient.DefaultRequestHeaders.Accept.Clear();
+            cHttpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("Application/json"));
+
+            HttpResponseMessage cHttpResponseMessage = await cHttpClient.GetAsync("api/UserApp/GetOfficeShare?TeacherId=" + TeacherId + "&ReceiverId=" + ReceiverId + "&flag=" + flag + "&Title=" + Uri.EscapeDataString(Title ?? "") + "&Message=" + Uri.EscapeDataString(Message ?? "") + "&File=" + Uri.EscapeDataString(File ?? "") + "&Id=" + Id + "&TeacherClassId=" + TeacherClassId);
+            if (cHttpResponseMessage.IsSuccessStatusCode)
+            {
+                content = await cHttpResponseMessage.Content.ReadAsStringAsync();
+                return content;
+			}
+            else
+			{
+				return null;
+			}
+		}
+        catch
+        {
+        }
+		return content;
+	}
+	#endregion
+}
