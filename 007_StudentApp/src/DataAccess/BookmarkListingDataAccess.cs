@@ -6,6 +6,7 @@ using Serilog;
 using StudentApp.DataAccess;
 using StudentApp.Helpers;
 using StudentApp.Models;
+using StudentApp.SupportingFiles;
 
 namespace StudentApp.DataAccess
 {

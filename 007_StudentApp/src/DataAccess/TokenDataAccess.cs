@@ -1,6 +1,5 @@
 using Serilog;
 using StudentApp.Helpers;
-using StudentApp.ListenHelpers;
 using StudentApp.Models;
 using StudentApp.SupportingFiles;
 using System;

@@ -10,10 +10,10 @@ namespace StudentApp.Helpers
     /// <summary>
     /// Telemetry wrappers that swallow every failure, so reporting can never crash the caller.
     /// </summary>
-    public class LoggerHelper
+    public static class LoggerHelper
     {
 
-        public static void LogException(Exception exc){
+        public static void LogException(this Exception exc){
             try
             {
                 Crashes.TrackError(exc);

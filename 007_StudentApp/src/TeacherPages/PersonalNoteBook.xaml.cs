@@ -115,7 +115,7 @@ public partial class PersonalNoteBook : ContentPage
                 // Deletion goes through GetAll: a nonzero last argument carries the note id to
                 // delete, and the server's reply string is shown to the user as the result
                 // message.
-                string? json = JsonConvert.DeserializeObject<string>(await _PersonalNoteRest.GetAll(Convert.ToInt64(App.StudentId), null, null, null, PersonalNoteID));
+                string? json = JsonConvert.DeserializeObject<string>(await _PersonalNoteRest.GetAll(App.TeacherId, null, null, null, PersonalNoteID));
                 await Task.Delay(1000);
                 await Navigation.PushModalAsync(new NewDisplayAlert("حذف !", json, "OK"));
                 await Task.Delay(1000);

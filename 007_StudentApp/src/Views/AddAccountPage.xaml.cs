@@ -8,7 +8,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using RestSharp;
 using Serilog;
-using System.Web.Services.Description;
 using StudentApp.Helpers;
 using Xamarin.CommunityToolkit.Helpers;
 using Plugin.LatestVersion;

@@ -7,7 +7,6 @@ using Microcharts;
 using SkiaSharp;
 using System.Threading.Tasks;
 using StudentApp.Helpers;
-using Xamarin.CommunityToolkit.UI.Views;
 using Plugin.Connectivity;
 using Xamarin.CommunityToolkit.Helpers;
 

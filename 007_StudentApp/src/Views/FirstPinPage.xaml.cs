@@ -246,7 +246,7 @@ namespace StudentApp.Views
                         {
                             ClearEntryData();
                             var entryMismatchTitle = LocalizationResourceManager.Current["Common_Message"];
-                            var entryMismatchText = LocalizationResourceManager.Current["Common_EnteredPinDoesNotMatch"];
+                            var entryMismatchText = LocalizationResourceManager.Current["Common_EnteredPINDoesNotMatch"];
                             var Ok = LocalizationResourceManager.Current["Common_OK"];
                             await DisplayAlert(entryMismatchTitle, entryMismatchText, Ok);
 

@@ -4,7 +4,6 @@ using StudentApp.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using StudentApp.Models;
-using Syncfusion.SfChat.XForms;
 using StudentApp.Views.Forum;
 using StudentApp.Helpers;
 using Plugin.Connectivity;

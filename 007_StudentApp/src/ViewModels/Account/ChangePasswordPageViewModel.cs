@@ -11,7 +11,6 @@ using StudentApp.Models;
 using StudentApp.DataAccess;
 using Xamarin.CommunityToolkit.Helpers;
 using System.Linq;
-using Refractored.XamForms.PullToRefresh;
 using StudentApp.CustomControls;
 using StudentApp.Views.Account;
 
@@ -162,7 +161,7 @@ namespace StudentApp.ViewModels.Account
             }
             else if (CurrentPassword != CurrentPassword)
             {
-                validation = LocalizationResourceManager.Current["ChangePasswordPageViewModel_CurrentPasswordNotCorrect\n"];
+                validation = LocalizationResourceManager.Current["ChangePasswordPageViewModel_CurrentPasswordNotCorrect"];
             }
             else if (string.IsNullOrEmpty(NewPassword) || string.IsNullOrWhiteSpace(NewPassword))
             {

@@ -9,7 +9,6 @@ using Xamarin.CommunityToolkit.Helpers;
 using StudentApp.SupportingFiles;
 using Rg.Plugins.Popup.Services;
 using StudentApp.Models;
-using Xamarin.CommunityToolkit.UI.Views;
 using Newtonsoft.Json.Linq;
 using StudentApp.Helpers;
 using StudentApp.Views.Account;

@@ -84,6 +84,9 @@ namespace StudentApp.ViewModels.BookmarkViewModel
             set { SetProperty(ref _bookmarkListData, value); }
         }
 
+        private Color _personnalBtnTextColor;
+        private Color _schoolBtnTextColor;
+
         public Color PersonnalBtnColor
         {
             get { return _personnalBtnTextColor; }

@@ -114,6 +114,9 @@ namespace StudentApp.ViewModels.ExamViewModel
 
         public ICommand PastCommand { get; set; }
 
+        private Color _upcomingBtnColor;
+        private Color _pastBtnTextColor;
+
         public Color UpcomingBtnColor
         {
             get { return _upcomingBtnColor; }

@@ -150,7 +150,7 @@ namespace StudentApp.ViewModels.HomeworkViewModel
             }
         }
 
-        public List<HomeworkListD> FilteredHomeworkList
+        public virtual List<HomeworkListD> FilteredHomeworkList
         {
             get
             {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using StudentApp.DataAccess;
-using StudentApp.Exceptions.ExcpMessages;
 using StudentApp.Helpers;
 using StudentApp.Interfaces;
 using StudentApp.Models;

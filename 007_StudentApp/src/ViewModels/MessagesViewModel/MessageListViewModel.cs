@@ -8,7 +8,6 @@ using Xamarin.Forms;
 using StudentApp.Models;
 using StudentApp.Helpers;
 using StudentApp.SupportingFiles;
-using StudentApp.Messages;
 using StudentApp.Interfaces;
 
 namespace StudentApp.ViewModels.MessagesViewModel

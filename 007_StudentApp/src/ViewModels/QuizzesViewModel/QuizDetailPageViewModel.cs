@@ -10,7 +10,6 @@ using StudentApp.Models;
 using StudentApp.SupportingFiles;
 using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;
-using static StudentApp.Enums.GlobalEnums;
 
 namespace StudentApp.ViewModels.QuizzesViewModel
 {

@@ -9,7 +9,6 @@ using StudentApp.Models;
 using StudentApp.SupportingFiles;
 using StudentApp.DataAccess;
 using Plugin.Connectivity;
-using StudentApp.SupportingFiles.ExtendedXamarinForms;
 using Plugin.Messaging;
 using Plugin.Clipboard;
 

@@ -1,5 +1,4 @@
 using System;
-using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Pages;
 using StudentApp.ViewModels;
 using StudentApp.ViewModels.Acount;

@@ -2,8 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using StudentApp.SupportingFiles;
-using StudentApp.Views.Login;
-using StudentApp.Views.Login.SingleTenant;
 using StudentApp.Helpers;
 
 namespace StudentApp.Views.Account

@@ -297,7 +297,7 @@ namespace StudentApp.Views.Account
                     Global.ShouldRefreshDashboard = true;
 
                     //Navigate to login screen
-                    Application.Current.MainPage = new NavigationPage(new Views.DisplayLoginsPage(false));
+                    Application.Current.MainPage = new NavigationPage(new Views.Account.DisplayLoginsPage(false));
                 }
             }
             else

@@ -9,8 +9,6 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using static StudentApp.Models.DatabaseModels.UserPermissionModel;
 using static StudentApp.ViewModels.BookmarkViewModel.BookmarkViewModel;
 
 namespace StudentApp.Views.Bookmark

@@ -1,7 +1,6 @@
 using StudentApp.Interfaces;
 using StudentApp.Models;
 using StudentApp.ViewModels.MessagesViewModel;
-using StudentApp.Views.Dialogs;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;

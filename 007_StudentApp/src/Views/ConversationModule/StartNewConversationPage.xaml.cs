@@ -11,14 +11,14 @@ namespace StudentApp.Views.ConversationModule
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StartNewConversationPage : ContentPage
     {
-        MessagesViewModel.NewConversationViewModel ViewModel { get; set; }
+        StudentApp.ViewModels.MessagesViewModel.NewConversationViewModel ViewModel { get; set; }
 
         public StartNewConversationPage()
         {
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
 
-            ViewModel = new MessagesViewModel.NewConversationViewModel();
+            ViewModel = new StudentApp.ViewModels.MessagesViewModel.NewConversationViewModel();
             // Not awaited, so the constructor returns before contacts load. BindingContext is set
             // only after the fetch, or the offline alert, completes.
             LoadDataAsync();

@@ -1,9 +1,6 @@
 using Plugin.Connectivity;
 using StudentApp.Helpers;
-using StudentApp.Models.Exam;
-using StudentApp.Service;
 using StudentApp.ViewModels.ExamViewModel;
-using Syncfusion.SfChat.XForms;
 using System;
 using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Plugin.Connectivity;
-using Refractored.XamForms.PullToRefresh;
 using StudentApp.CustomControls;
 using StudentApp.Helpers;
 using StudentApp.SupportingFiles;

@@ -1,9 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using StudentApp.Enums;
-using StudentApp.Helper;
-using StudentApp.Objects;
-using StudentApp.Services;
 namespace StudentApp.Views.Homework
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.CommunityToolkit.Helpers;
-using StudentApp.Controls;
 using StudentApp.DataAccess;
 using StudentApp.Helpers;
 using StudentApp.Models;

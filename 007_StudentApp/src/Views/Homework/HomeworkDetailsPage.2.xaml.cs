@@ -1,6 +1,3 @@
-using StudentApp.Local;
-using StudentApp.Models.Newsfeed;
-using StudentApp.ViewModels.Homework;
 using Xamarin.Forms;
 using StudentApp.Models;
 using StudentApp.Views;

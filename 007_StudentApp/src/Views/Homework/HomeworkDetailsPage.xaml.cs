@@ -2,7 +2,6 @@ using StudentApp.DataAccess;
 using StudentApp.Helpers;
 using StudentApp.Interfaces;
 using StudentApp.Models;
-using StudentApp.Repositories;
 using StudentApp.SupportingFiles;
 using StudentApp.ViewModels.HomeworkViewModel;
 using System;

@@ -2,8 +2,6 @@ using Plugin.Connectivity;
 using StudentApp.DataAccess;
 using StudentApp.Helpers;
 using StudentApp.Models;
-using StudentApp.Pages;
-using StudentApp.Services;
 using StudentApp.SupportingFiles;
 using StudentApp.ViewModels.HomeworkViewModel;
 using StudentApp.Views.Quizzes;

@@ -20,7 +20,6 @@ using static Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WindowSoftInput
 using Microsoft.AppCenter.Crashes;
 using Device = Xamarin.Forms.Device;
 using MessageTappedEventArgs = Syncfusion.XForms.Chat.MessageTappedEventArgs;
-using Plugin.Badge.Abstractions;
 using Xamarin.CommunityToolkit.Helpers;
 
 namespace StudentApp.Views.Homework

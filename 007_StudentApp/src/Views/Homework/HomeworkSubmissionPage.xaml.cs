@@ -406,8 +406,8 @@ namespace StudentApp.Views.Homework
                 if ((this.ViewModel.FilesList != null) && (this.ViewModel.FilesList.Count > 5))
                 {
                     string _message = string.Format(LocalizationResourceManager.Current["HomeworkSubmissionPage_FileNumberNotAllowed"], 5);
-                    var ok = LocalizationResourceManager.Current["Common_OK"];
-                    await DisplayAlert("", _message, ok);
+                    var okText = LocalizationResourceManager.Current["Common_OK"];
+                    await DisplayAlert("", _message, okText);
                     return false;
                 }
                 DependencyService.Get<ILoaderInterface>().Show("");

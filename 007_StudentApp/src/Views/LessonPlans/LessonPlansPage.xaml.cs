@@ -1,5 +1,4 @@
 using StudentApp.Helpers;
-using StudentApp.ModelViews;
 using StudentApp.Models;
 using StudentApp.ViewModels.LessonPlansViewModel;
 using System;

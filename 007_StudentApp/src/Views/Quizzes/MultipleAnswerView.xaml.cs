@@ -1,15 +1,14 @@
 using CarouselView.FormsPlugin.Abstractions;
 using Plugin.InputKit.Shared.Controls;
 using StudentApp.Models;
-using StudentApp.Views.Courses;
 using System;
 using System.Net;
 using System.Text.RegularExpressions;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LabelHtml.Forms.Plugin.Abstractions;
 using StudentApp.CustomControls;
+using CheckBox = Plugin.InputKit.Shared.Controls.CheckBox;
 
 namespace StudentApp.Views.Quizzes
 {

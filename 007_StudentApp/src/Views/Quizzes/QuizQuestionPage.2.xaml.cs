@@ -3,13 +3,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.Extensions;
 using SkiaSharp;
-using StudentApp.ViewModels.QuizViewModels;
-using StudentApp.globals.Globals;
-using StudentApp.Controller;
 
 namespace StudentApp.Views.Quizzes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuizQuestionPage : ContentPage
     {
         private Image backButton;
@@ -26,15 +22,6 @@ namespace StudentApp.Views.Quizzes
         private StackLayout StackAnswerExplanation;
 
         #region CTOR.DTOR
-        /// <summary>
-        /// Chains to the parameterless constructor, so the layout and its bindings already exist
-        /// when the view model is assigned.
-        /// </summary>
-        public QuizQuestionPage(QuestionViewModel questionViewModel) : this()
-        {
-            BindingContext = questionViewModel;
-        }
-
         public QuizQuestionPage()
         {
             InitializeComponent();
@@ -175,13 +162,13 @@ namespace StudentApp.Views.Quizzes
             ResourceListView = CreateListView("ResourcesListViewHeight", "SelectedQuestion.QuestionResources");
             ResourceListView.ItemSelected += ResourceListView_ItemSelected;
             ResourceListView.SetBinding(IsVisibleProperty, "IsResourcesVisible");
-            ResourceListView.ItemTemplate = new DataTemplate(new ResourceItemTemplate { root = this }.LoadDataTemplate);
+            ResourceListView.ItemTemplate = new DataTemplate(CreateResourceCell);
             contentLayout.Children.Add(ResourceListView);
 
             LinksListView = CreateListView("LinksListViewHeight", "SelectedQuestion.QuestionResourceLinks");
             LinksListView.ItemSelected += LinksListView_ItemSelected;
             LinksListView.SetBinding(IsVisibleProperty, "IsLinksVisible");
-            LinksListView.ItemTemplate = new DataTemplate(new LinkItemTemplate { root = this }.LoadDataTemplate);
+            LinksListView.ItemTemplate = new DataTemplate(CreateLinkCell);
             contentLayout.Children.Add(LinksListView);
 
             contentLayout.Children.Add(CreateSeparator());
@@ -191,7 +178,7 @@ namespace StudentApp.Views.Quizzes
             StackChoiceType1.Children.Add(CreateDescriptionLabel());
             ChoiceListView = CreateListView("QuestionChoicesHeight", "SelectedQuestion.QuestionChoices");
             ChoiceListView.ItemSelected += ChoiceListView_ItemSelected;
-            ChoiceListView.ItemTemplate = new DataTemplate(new ChoiceItemTemplate { root = this }.LoadDataTemplate);
+            ChoiceListView.ItemTemplate = new DataTemplate(CreateChoiceCell);
             StackChoiceType1.Children.Add(ChoiceListView);
             StackChoiceType1.Children.Add(CreateMarksLabel());
             contentLayout.Children.Add(StackChoiceType1);
@@ -212,7 +199,7 @@ namespace StudentApp.Views.Quizzes
             StackMultipleType3.Children.Add(CreateDescriptionLabel());
             MultipleListView = CreateListView("QuestionChoicesHeight", "SelectedQuestion.QuestionChoices");
             MultipleListView.ItemSelected += MultipleListView_ItemSelected;
-            MultipleListView.ItemTemplate = new DataTemplate(new MultipleItemTemplate { root = this }.LoadDataTemplate);
+            MultipleListView.ItemTemplate = LoadDataTemplate();
             StackMultipleType3.Children.Add(MultipleListView);
             StackMultipleType3.Children.Add(CreateMarksLabel());
             contentLayout.Children.Add(StackMultipleType3);
@@ -428,16 +415,6 @@ namespace StudentApp.Views.Quizzes
             tapGesture.Tapped += tapped;
             label.GestureRecognizers.Add(tapGesture);
             return label;
-        }
-        #endregion
-
-        #region button control methods
-        /// <summary>
-        /// Pops the page without animation.
-        /// </summary>
-        async void Button_Back(object sender, EventArgs e)
-        {
-            await Navigation.PopAsync(false);
         }
         #endregion
     }

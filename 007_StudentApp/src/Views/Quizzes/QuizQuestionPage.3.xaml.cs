@@ -1,9 +1,7 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace StudentApp.Views.Quizzes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuizQuestionPage : ContentPage
     {
         #region Item Templates

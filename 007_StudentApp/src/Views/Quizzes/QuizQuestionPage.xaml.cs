@@ -4,7 +4,6 @@ using StudentApp.DataAccess;
 using StudentApp.Interfaces;
 using StudentApp.Models;
 using StudentApp.ViewModels.QuizzesViewModel;
-using StudentApp.Views.OtherViews;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
@@ -234,7 +233,7 @@ namespace StudentApp.Views.Quizzes
             try
             {
                 var status = await CrossPermissions.Current.CheckPermissionStatusAsync(Plugin.Permissions.Abstractions.Permission.Storage);
-                if (status != PermissionStatus.Granted)
+                if (status != Plugin.Permissions.Abstractions.PermissionStatus.Granted)
                 {
                     await CrossPermissions.Current.RequestPermissionsAsync(Plugin.Permissions.Abstractions.Permission.Storage);
                 }

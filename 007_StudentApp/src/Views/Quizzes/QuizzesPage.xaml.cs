@@ -1,7 +1,6 @@
 using StudentApp.Interfaces;
 using StudentApp.ViewModels.QuizzesViewModel;
 using System;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;

@@ -6,7 +6,6 @@ using StudentApp.Helpers;
 using StudentApp.ViewModels.TimetableViewModel;
 using System;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace StudentApp.Views.Timetable
 {

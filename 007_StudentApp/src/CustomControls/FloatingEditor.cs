@@ -1,0 +1,29 @@
+using Xamarin.Forms;
+
+namespace StudentApp.CustomControls
+{
+    /// <summary>
+    /// An Editor with a Title that labels the field. The title is shown as the placeholder, so the
+    /// field names itself while it is empty.
+    /// </summary>
+    public class FloatingEditor : Editor
+    {
+        public static readonly BindableProperty TitleProperty =
+            BindableProperty.Create(nameof(Title),
+                typeof(string),
+                typeof(FloatingEditor),
+                default(string),
+                propertyChanged: OnTitleChanged);
+
+        public string Title
+        {
+            get { return (string)GetValue(TitleProperty); }
+            set { SetValue(TitleProperty, value); }
+        }
+
+        private static void OnTitleChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            ((FloatingEditor)bindable).Placeholder = (string)newValue;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Windows.Input;
+using Xamarin.Forms;
+
+namespace StudentApp.CustomControls
+{
+    /// <summary>
+    /// Routes to the platform's long-press effect, which runs the attached Command with the
+    /// attached CommandParameter when the view is held down.
+    /// </summary>
+    public class LongPressedEffect : RoutingEffect
+    {
+        public LongPressedEffect() : base("StudentApp.LongPressedEffect")
+        {
+        }
+
+        public static readonly BindableProperty CommandProperty =
+            BindableProperty.CreateAttached("Command", typeof(ICommand), typeof(LongPressedEffect), null);
+
+        public static readonly BindableProperty CommandParameterProperty =
+            BindableProperty.CreateAttached("CommandParameter", typeof(object), typeof(LongPressedEffect), null);
+
+        public static ICommand GetCommand(BindableObject view)
+        {
+            return (ICommand)view.GetValue(CommandProperty);
+        }
+
+        public static void SetCommand(BindableObject view, ICommand value)
+        {
+            view.SetValue(CommandProperty, value);
+        }
+
+        public static object GetCommandParameter(BindableObject view)
+        {
+            return view.GetValue(CommandParameterProperty);
+        }
+
+        public static void SetCommandParameter(BindableObject view, object value)
+        {
+            view.SetValue(CommandParameterProperty, value);
+        }
+    }
+}
