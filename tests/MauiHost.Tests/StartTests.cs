@@ -1,12 +1,17 @@
-using System;
-using System.IO;
-using MauiHost;
 using Xunit;
 
 namespace MauiHost.Tests
 {
+    [Collection("SchoolSite")]
     public class StartTests
     {
+        private readonly SchoolSiteFixture site;
+
+        public StartTests(SchoolSiteFixture site)
+        {
+            this.site = site;
+        }
+
         /// <summary>
         /// The MAUI app starts as the phone starts it (MauiProgram.CreateMauiApp, then the window of
         /// its App) and shows AppShell's first page, the sign-in page with its two entries.
@@ -14,14 +19,7 @@ namespace MauiHost.Tests
         [Fact]
         public void AppStartsOnTheSignInPage()
         {
-            string data = Path.Combine(Path.GetTempPath(), "MauiHost.Tests", Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("MAUIHOST_DATA", data);
-            var output = new StringWriter();
-
-            var session = MauiHostSession.Start(MauiHost.Program.CreateApp, output);
-            session.Run(new StringReader("show\nquit\n"), output);
-
-            string text = output.ToString();
+            string text = site.Run("show");
             Assert.Contains("== ورود به سامانه ==", text);
             Assert.Contains("entry [نام کاربری]:", text);
             Assert.Contains("entry [رمز ورود]:", text);
