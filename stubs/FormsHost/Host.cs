@@ -346,7 +346,7 @@ namespace FormsHost
         /// <summary>The element that has the keyboard's focus, if any.</summary>
         internal static VisualElement Focused { get; private set; }
 
-        /// <summary>Answers Focus()/Unfocus() on the element and everything under it, as a renderer does.</summary>
+        /// <summary>Answers Focus()/Unfocus() on the element and everything under it, and pops of navigation pages, as a renderer does.</summary>
         internal static void HookFocus(Element root)
         {
             foreach (Element element in new[] { root }.Concat(((IElementController)root).Descendants()))
@@ -354,6 +354,12 @@ namespace FormsHost
                 if (element is VisualElement visual && !Hooked.TryGetValue(visual, out _))
                 {
                     Hooked.Add(visual, null);
+                    if (visual is NavigationPage navigation)
+                    {
+                        // As the Android renderer does, a popped page leaves the stack when its
+                        // animation ends, after the code that popped it has gone on.
+                        ((INavigationPageController)navigation).PopRequested += (sender, args) => args.Task = NextFrame();
+                    }
                     visual.FocusChangeRequested += (sender, args) =>
                     {
                         args.Result = true;
@@ -361,6 +367,13 @@ namespace FormsHost
                     };
                 }
             }
+        }
+
+        private static Task<bool> NextFrame()
+        {
+            var done = new TaskCompletionSource<bool>();
+            HostLoop.Post(() => done.SetResult(true));
+            return done.Task;
         }
 
         internal static void SetFocus(VisualElement element, bool focus)

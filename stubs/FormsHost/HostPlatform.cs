@@ -185,7 +185,8 @@ namespace FormsHost
         {
             if (modals.Count == 0)
             {
-                throw new InvalidOperationException("PopModalAsync failed because modal stack is currently empty.");
+                // Android's platform fails the returned task rather than the call.
+                return Task.FromException<Page>(new InvalidOperationException("PopModalAsync failed because modal stack is currently empty."));
             }
             Page page = modals[modals.Count - 1];
             modals.RemoveAt(modals.Count - 1);

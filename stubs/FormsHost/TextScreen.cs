@@ -398,6 +398,23 @@ namespace FormsHost
                 case ItemsView items:
                     RenderItems(items, tap);
                     break;
+                case SwipeView swipe:
+                    Walk(swipe.Content, tap);
+                    foreach (ISwipeItem item in new[] { swipe.LeftItems, swipe.RightItems, swipe.TopItems, swipe.BottomItems }.Where(i => i != null).SelectMany(i => i).ToList())
+                    {
+                        // A swipe item is shown under the item it belongs to; tapping its text invokes it.
+                        Line("swipe:");
+                        if (item is SwipeItemView itemView)
+                        {
+                            Walk(itemView.Content, () => item.OnInvoked());
+                        }
+                        else if (item is SwipeItem swipeItem)
+                        {
+                            Line(swipeItem.Text + "  (tap)");
+                            Add(swipeItem.Text, () => item.OnInvoked(), swipeItem.IsEnabled);
+                        }
+                    }
+                    break;
                 case WebView web:
                     Line("web page: " + (web.Source is UrlWebViewSource url ? url.Url : web.Source is HtmlWebViewSource html ? Strip(html.Html) : string.Empty));
                     break;

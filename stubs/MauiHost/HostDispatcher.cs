@@ -9,6 +9,10 @@ public sealed class HostDispatcher : IDispatcher, IDispatcherProvider
     readonly object gate = new();
     readonly int mainThreadId;
     int busy;
+    // async void methods (the pages' handlers) still running; one may be awaiting a Task.Delay
+    // before it shows its alert, so the wait for quiet is longer while any runs.
+    int operations;
+    static readonly TimeSpan OperationQuiet = TimeSpan.FromMilliseconds(1500);
 
     public HostDispatcher()
     {
@@ -44,6 +48,10 @@ public sealed class HostDispatcher : IDispatcher, IDispatcherProvider
 
     public IDispatcherTimer CreateTimer() => new HostTimer(this);
 
+    internal void OperationStarted() => Interlocked.Increment(ref operations);
+
+    internal void OperationCompleted() => Interlocked.Decrement(ref operations);
+
     internal void Enqueue(Action action, bool fromTimer)
     {
         lock (gate)
@@ -68,7 +76,7 @@ public sealed class HostDispatcher : IDispatcher, IDispatcherProvider
                     lastWork = DateTime.UtcNow;
                 }
             }
-            else if (DateTime.UtcNow - lastWork >= quiet && Volatile.Read(ref busy) == 0)
+            else if (DateTime.UtcNow - lastWork >= (Volatile.Read(ref operations) > 0 && OperationQuiet > quiet ? OperationQuiet : quiet) && Volatile.Read(ref busy) == 0)
             {
                 return;
             }
@@ -178,6 +186,10 @@ public sealed class HostSynchronizationContext : SynchronizationContext
         dispatcher.Enqueue(() => { try { d(state); } finally { done.Set(); } }, false);
         done.Wait();
     }
+
+    public override void OperationStarted() => dispatcher.OperationStarted();
+
+    public override void OperationCompleted() => dispatcher.OperationCompleted();
 
     public override SynchronizationContext CreateCopy() => this;
 }

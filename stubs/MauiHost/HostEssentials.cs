@@ -4,6 +4,7 @@
 // Essentials has no public setter for these, so they go in through its internal static
 // SetDefault/SetCurrent methods (one reflection call each, in Install).
 using System.Reflection;
+using HarmonyLib;
 using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.Devices.Sensors;
 
@@ -21,6 +22,16 @@ static class HostEssentials
         Set(typeof(PhoneDialer), "SetDefault", device);
         Set(typeof(FileSystem), "SetCurrent", device);
         Set(typeof(Geolocation), "SetDefault", device);
+        // FileBase.OpenReadAsync has no setter to hand a service to: its platform part throws in
+        // the plain net10.0 build, so the phone's part (open the picked file) is patched in.
+        var harmony = new HarmonyLib.Harmony("MauiHost");
+        harmony.Patch(AccessTools.Method(typeof(FileBase), "PlatformOpenReadAsync"), prefix: new HarmonyMethod(typeof(HostEssentials), nameof(OpenRead)));
+    }
+
+    static bool OpenRead(FileBase __instance, ref Task<Stream> __result)
+    {
+        __result = Task.FromResult<Stream>(File.OpenRead(__instance.FullPath));
+        return false;
     }
 
     static void Set(Type type, string method, object implementation)

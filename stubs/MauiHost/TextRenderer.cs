@@ -390,6 +390,8 @@ sealed class TextRenderer
             {
                 var texts = Texts(element).ToList();
                 nodes.Add(new Node { Line = new string(' ', depth * 2) + prefix + string.Join(" | ", texts), Names = texts.ToArray() });
+                // The header's own buttons (a day's detail button, say) act as an item's do.
+                Walk(element is ViewCell cell ? cell.View : element, depth + 2, nodes, true);
             }
             else
             {
@@ -444,6 +446,8 @@ sealed class TextRenderer
     }
 
     /// <summary>Creates an item's view from its template (or selector) with the item bound.</summary>
+    static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, Tuple<DataTemplate, object>> Realized = new();
+
     static object Realize(DataTemplate template, object item, Element owner)
     {
         if (template is DataTemplateSelector selector)
@@ -454,11 +458,21 @@ sealed class TextRenderer
         {
             return item;
         }
+        // A row keeps its realised cell while its item stays, as a phone keeps the cells on screen
+        // (so a ticked check box or radio button in a row stays ticked).
+        if (item != null && !item.GetType().IsValueType && !(item is string) && Realized.TryGetValue(item, out var kept) && kept.Item1 == template)
+        {
+            return kept.Item2;
+        }
         var content = template.CreateContent();
         if (content is Element element)
         {
             element.Parent = owner;
             element.BindingContext = item;
+        }
+        if (item != null && !item.GetType().IsValueType && !(item is string))
+        {
+            Realized.AddOrUpdate(item, Tuple.Create(template, content));
         }
         return content;
     }

@@ -142,7 +142,8 @@ namespace SchoolSiteServer
     public class FoodOrder { public int Id { get; set; } public long StudentId { get; set; } public int FoodId { get; set; } public int Count { get; set; } public string Date { get; set; } public bool IsPaid { get; set; } }
 
     /// <summary>
-    /// PeyType 0 with IsActive is a charge; PeyType 1 is a payment.
+    /// As the app's Payments page sums them: PeyType 1 is a charge (the account's total), IsActive
+    /// marks what is paid.
     /// </summary>
     public class Payment { public int Id { get; set; } public long StudentId { get; set; } public int Amount { get; set; } public string Description { get; set; } public int PeyType { get; set; } public string PayId { get; set; } public string PayFor { get; set; } public string Date { get; set; } public bool IsActive { get; set; } }
 

@@ -855,12 +855,13 @@ namespace SchoolSiteServer
         }
 
         /// <summary>
-        /// The student's exams that have ended, with the times of their first and last answers.
+        /// The student's exams that have ended or that they have answered, with the times of their
+        /// first and last answers.
         /// </summary>
         static object OldExamSheet(Query q)
         {
             User student = Store.Student(q.Long("StudentId"));
-            return D.Exams.Where(e => ExamFor(e, student) && HasEnded(e)).OrderByDescending(e => e.Date).Select(e => ExamRow(q, e, student.Id)).ToList();
+            return D.Exams.Where(e => ExamFor(e, student) && (HasEnded(e) || D.ExamAnswers.Any(a => a.ExamId == e.Id && a.StudentId == student.Id))).OrderByDescending(e => e.Date).Select(e => ExamRow(q, e, student.Id)).ToList();
         }
 
         /// <summary>

@@ -64,7 +64,8 @@ namespace Syncfusion.XForms.Chat
         public static readonly BindableProperty ShowOutgoingMessageAvatarProperty =
             BindableProperty.Create(nameof(ShowOutgoingMessageAvatar), typeof(bool), typeof(SfChat), true);
 
-        private readonly ListView messageList = new ListView { HasUnevenRows = true, VerticalOptions = LayoutOptions.FillAndExpand };
+        // Recycled cells let MessageTemplate replace the default template selector (a retained list refuses that).
+        private readonly ListView messageList = new ListView(ListViewCachingStrategy.RecycleElement) { HasUnevenRows = true, VerticalOptions = LayoutOptions.FillAndExpand };
         private readonly Button attachmentButton = new Button { Text = "Attach", IsVisible = false };
         private readonly Button sendButton = new Button { Text = "Send" };
 

@@ -31,10 +31,14 @@ namespace VleServer
                     answer["Resources"] = new JsonArray(Store.Items("homeworkResources").Where(r => Store.Int(r, "HomeworkID") == Store.Int(hw, "ID"))
                         .Select(r => (JsonNode)Store.Copy(r, "Data")).ToArray());
                     answer["ResourceLinks"] = hw["ResourceLinks"]?.DeepClone() ?? new JsonArray();
-                    answer["HomeworkExercsies"] = new JsonArray();
-                    answer["HomeworkExerciseResources"] = new JsonArray();
-                    answer["HomeworkExerciseResourceLinks"] = new JsonArray();
-                    answer["HomeworkExerciseStudents"] = new JsonArray();
+                    var exercises = Store.Items("homeworkExercises").Where(x => Store.Int(x, "HomeworkID") == Store.Int(hw, "ID")).ToList();
+                    var exerciseIds = exercises.Select(x => Store.Int(x, "HomeworkExerciseID")).ToHashSet();
+                    answer["HomeworkExercsies"] = new JsonArray(exercises.Select(x => (JsonNode)Store.Copy(x)).ToArray());
+                    answer["HomeworkExerciseResources"] = new JsonArray(Store.Items("homeworkExerciseResources").Where(r => exerciseIds.Contains(Store.Int(r, "HomeworkExerciseID")))
+                        .Select(r => (JsonNode)Store.Copy(r)).ToArray());
+                    answer["HomeworkExerciseResourceLinks"] = new JsonArray(Store.Items("homeworkExerciseResourceLinks").Where(l => exerciseIds.Contains(Store.Int(l, "HomeworkExerciseID")))
+                        .Select(l => (JsonNode)Store.Copy(l)).ToArray());
+                    answer["HomeworkExerciseStudents"] = new JsonArray(exerciseIds.Select(x => (JsonNode)new JsonObject { ["HomeworkExerciseID"] = x, ["StudentID"] = Store.Int(user, "Id") }).ToArray());
                     answer["SubmissionResources"] = new JsonArray(Files(hw).Select(f => (JsonNode)Store.Copy(f, "Data")).ToArray());
                     answer["SubmissionTypeName"] = Store.Str(hw, "SubmissionTypeName");
                     return Results.Json(answer);

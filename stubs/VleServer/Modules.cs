@@ -182,8 +182,14 @@ namespace VleServer
 
         private static void MapLists(WebApplication app)
         {
+            // NewsDate goes out as the text the list shows: the app keeps it a string.
             Program.Authed(app, "GET", "/api/v1/VLE/dashboard/widgets/news", (ctx, user) =>
-                Task.FromResult(Results.Json(new JsonArray(News(user).Select(n => (JsonNode)Store.Copy(n, "SchoolId")).ToArray()))));
+                Task.FromResult(Results.Json(new JsonArray(News(user).Select(n =>
+                {
+                    JsonObject item = Store.Copy(n, "SchoolId");
+                    item["NewsDate"] = Store.Date(n, "NewsDate").ToString("dd/MM/yyyy");
+                    return (JsonNode)item;
+                }).ToArray()))));
 
             // Clears the student's news badge: the news shown so far counts as seen.
             Program.Authed(app, "PUT", "/api/v1/VLE/dashboard/news/remove/{sid:int}", (ctx, user) =>
@@ -289,13 +295,23 @@ namespace VleServer
                 }));
             });
 
-            // A report file of the student's, by its path, as base64.
+            // A report file of the student's, by its path, as base64; the format and encryption
+            // asked for must be the report's own (the file is read back as stored).
             Program.Authed(app, "POST", "/api/v1/studentDetails/report", async (ctx, user) =>
             {
                 JsonObject body = (await Program.Body(ctx))?.AsObject();
-                string path = body?.FirstOrDefault(p => p.Key.Equals("filePath", StringComparison.OrdinalIgnoreCase)).Value?.ToString();
-                JsonObject report = Owned("reports", Store.Int(user, "Id")).FirstOrDefault(r => Store.Str(r, "FilePath") == path);
-                return report == null ? Results.NotFound() : Results.Json(Store.Str(report, "Data"));
+                string Field(string key) => body?.FirstOrDefault(p => p.Key.Equals(key, StringComparison.OrdinalIgnoreCase)).Value?.ToString();
+                JsonObject report = Owned("reports", Store.Int(user, "Id")).FirstOrDefault(r => Store.Str(r, "FilePath") == Field("filePath"));
+                if (report == null)
+                {
+                    return Results.NotFound();
+                }
+                if (!string.Equals(Field("fileExtension"), Store.Str(report, "FileExtension"), StringComparison.OrdinalIgnoreCase)
+                    || !string.Equals(Field("IsEncrypted"), Store.Bool(report, "IsEncrypted").ToString(), StringComparison.OrdinalIgnoreCase))
+                {
+                    return Results.BadRequest();
+                }
+                return Results.Json(Store.Str(report, "Data"));
             });
 
             Program.Authed(app, "GET", "/api/v1/students/{sid:int}/lessonplanlist", (ctx, user) =>
@@ -368,7 +384,6 @@ namespace VleServer
                     JsonObject post = Store.Copy(p, "TopicID");
                     post["LastUpdated"] = Store.Str(p, "CreatedDate");
                     post["PostCount"] = posts.Count;
-                    post["Mode"] = Store.Int(p, "CreatedBy") == id ? 1 : 0;
                     return (JsonNode)post;
                 }).ToArray())));
             });

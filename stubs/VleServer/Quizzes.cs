@@ -51,7 +51,9 @@ namespace VleServer
             Program.Authed(app, "GET", "/api/v1/students/{sid:int}/quizzes/{qid:int}/preview", (ctx, user) =>
                 Task.FromResult(With(ctx, user, quiz => Results.Json(Detail(quiz, Store.Int(user, "Id"), true)))));
 
-            // Starts an attempt (refused once all allowed attempts are used).
+            // Records an attempt: the app posts it after a submit (the attempt then carries the
+            // submitted answers and score) and when the student leaves a quiz unfinished (no answers,
+            // score 0). Refused once all allowed attempts are used.
             Program.Authed(app, "POST", "/api/v1/students/{sid:int}/quizzes/{qid:int}/quizAttempt", (ctx, user) =>
                 Task.FromResult(With(ctx, user, quiz =>
                 {
@@ -60,12 +62,25 @@ namespace VleServer
                     {
                         return Results.Json("No attempts left", statusCode: 400);
                     }
-                    quiz["Started"] ??= new JsonObject();
-                    quiz["Started"][id.ToString()] = Store.Stamp(DateTime.Now);
-                    return Results.Json((Attempts(quiz, id).Count() + 1).ToString());
+                    JsonObject pending = quiz["Pending"]?[id.ToString()]?.AsObject();
+                    (quiz["Pending"] as JsonObject)?.Remove(id.ToString());
+                    var attempt = new JsonObject
+                    {
+                        ["QuizID"] = Store.Int(quiz, "QuizID"),
+                        ["StudentID"] = id,
+                        ["AttemptNumber"] = Attempts(quiz, id).Count() + 1,
+                        ["TimeTakenInSeconds"] = Store.Int(pending, "TimeTakenInSeconds"),
+                        ["Instant"] = Store.Stamp(DateTime.Now),
+                        ["Answers"] = pending?["Answers"]?.DeepClone() ?? new JsonArray(),
+                        ["Score"] = pending?["Score"]?.DeepClone() ?? 0
+                    };
+                    Store.List("quizAttempts").Add(attempt);
+                    Program.Log("Quiz " + Store.Int(quiz, "QuizID") + ": attempt " + Store.Int(attempt, "AttemptNumber") + " of " + Store.Str(user, "LoginName") + " recorded, score " + Store.Str(attempt, "Score"));
+                    return Results.Json(Store.Int(attempt, "AttemptNumber").ToString());
                 })));
 
-            // Submits the answers (QuizQuestionAnswerUpdated rows), marks them and records the attempt.
+            // Submits the answers (QuizQuestionAnswerUpdated rows) and marks them; the attempt call
+            // that follows records them.
             Program.Authed(app, "POST", "/api/v1/students/{sid:int}/quizzes/{qid:int}/{time:int}", async (ctx, user) =>
             {
                 JsonArray rows = (await Program.Body(ctx)) as JsonArray;
@@ -76,18 +91,15 @@ namespace VleServer
                     {
                         return Results.BadRequest();
                     }
-                    var attempt = new JsonObject
+                    var submitted = new JsonObject
                     {
-                        ["QuizID"] = Store.Int(quiz, "QuizID"),
-                        ["StudentID"] = id,
-                        ["AttemptNumber"] = Attempts(quiz, id).Count() + 1,
                         ["TimeTakenInSeconds"] = Modules.Route(ctx, "time"),
-                        ["Instant"] = Store.Stamp(DateTime.Now),
-                        ["Answers"] = rows.DeepClone()
+                        ["Answers"] = rows.DeepClone(),
+                        ["Score"] = Mark(quiz, rows.OfType<JsonObject>().ToList())
                     };
-                    attempt["Score"] = Mark(quiz, rows.OfType<JsonObject>().ToList());
-                    Store.List("quizAttempts").Add(attempt);
-                    Program.Log("Quiz " + Store.Int(quiz, "QuizID") + " submitted by " + Store.Str(user, "LoginName") + ": attempt " + Store.Int(attempt, "AttemptNumber") + ", score " + Store.Str(attempt, "Score"));
+                    quiz["Pending"] ??= new JsonObject();
+                    quiz["Pending"][id.ToString()] = submitted;
+                    Program.Log("Quiz " + Store.Int(quiz, "QuizID") + " submitted by " + Store.Str(user, "LoginName") + ": score " + Store.Str(submitted, "Score"));
                     return Results.Text("quiz Submitted successfully");
                 });
             });
@@ -256,7 +268,7 @@ namespace VleServer
                 ["Subject"] = Store.Str(quiz, "Subject"),
                 ["Resources"] = new JsonArray(Resources(quiz).Where(r => Store.Int(r, "QuizQuestionID") == 0).Select(r => (JsonNode)Store.Copy(r, "Data")).ToArray()),
                 ["ResourceLinks"] = quiz["ResourceLinks"]?.DeepClone() ?? new JsonArray(),
-                ["QuizStartTime"] = Store.Str(quiz["Started"]?.AsObject(), studentId.ToString()) ?? Store.Stamp(DateTime.Now)
+                ["QuizStartTime"] = Store.Stamp(DateTime.Now)
             };
         }
     }

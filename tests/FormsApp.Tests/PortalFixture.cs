@@ -30,6 +30,7 @@ namespace FormsApp.Tests
         };
 
         private readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        private string phone;
 
         public PortalFixture()
         {
@@ -71,12 +72,24 @@ namespace FormsApp.Tests
         /// </summary>
         public string Run(params string[] commands)
         {
+            return Start(Path.Combine(Path.GetTempPath(), "FormsApp.Tests", Guid.NewGuid().ToString("N")), commands);
+        }
+
+        /// <summary>Starts the app again on the phone of the last run: its PIN, accounts and settings stay.</summary>
+        public string Restart(params string[] commands)
+        {
+            return Start(phone, commands);
+        }
+
+        private string Start(string phoneFolder, string[] commands)
+        {
             var done = new TaskCompletionSource<string>();
             work.Add(() =>
             {
                 try
                 {
-                    Environment.SetEnvironmentVariable("ESSENTIALS_DATA_DIR", Path.Combine(Path.GetTempPath(), "FormsApp.Tests", Guid.NewGuid().ToString("N")));
+                    phone = phoneFolder;
+                    Environment.SetEnvironmentVariable("ESSENTIALS_DATA_DIR", phoneFolder);
                     var text = new StringBuilder(Host.Start());
                     foreach (string command in commands)
                     {

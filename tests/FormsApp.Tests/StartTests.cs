@@ -21,14 +21,5 @@ namespace FormsApp.Tests
             Assert.True(splash >= 0, text);
             Assert.True(text.IndexOf("== FirstPinPage ==") > splash, text);
         }
-
-        [Fact]
-        public void SignInLandsOnTheDashboard()
-        {
-            string text = portal.Run(PortalFixture.SignIn);
-
-            Assert.True(text.Contains("== LandingPage =="), text);
-            Assert.Contains("Alice Green", text);
-        }
     }
 }

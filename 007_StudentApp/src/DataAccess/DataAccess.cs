@@ -267,9 +267,6 @@ namespace StudentApp.DataAccess
                 {
                     string str2 = paramsDict;
 
-                    // Drops the last character of the passed string, so callers must append one
-                    // extra trailing character; passing "" makes Substring(0, -1) throw.
-                    str2 = str2.Substring(0, str2.Length - 1);
                     request.AddParameter("application/json", str2, ParameterType.RequestBody);
                 }
 

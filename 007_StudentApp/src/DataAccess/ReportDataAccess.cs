@@ -57,7 +57,7 @@ namespace StudentApp.DataAccess
 
                 request.RequestFormat = DataFormat.Json;
                 request.AddBody(
-                    new StudentReportDetailsRequestModel(Path, "PDF", true));
+                    new StudentReportDetailsRequestModel(Path, formatType, isEncrypted));
 
                 client.ExecuteAsync(request, restResponse =>
                 {

@@ -55,7 +55,7 @@ namespace StudentApp.Models
 
                 if (ActivityTypeID == 6)
                 {
-                    RecentActivityTypeName = "Forums ";
+                    RecentActivityTypeName = "Forums";
                     Icon = "groupforumrecent.png";
                 }
             }

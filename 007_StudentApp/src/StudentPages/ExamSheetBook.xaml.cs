@@ -88,4 +88,12 @@ public partial class ExamSheetBook : ContentPage
         }
         await Navigation.PushModalAsync(new NewDisplayAlert("ثبت پاسخ !", reply ?? "پاسخی ثبت نشد.", "OK"));
     }
+
+    /// <summary>
+    /// The exams the student has taken or that have ended, and from there each one's result.
+    /// </summary>
+    private async void BtnOldExams_Clicked(object sender, EventArgs e)
+    {
+        await Navigation.PushAsync(new OldExamSheet(), false);
+    }
 }

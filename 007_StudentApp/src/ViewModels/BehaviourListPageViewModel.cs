@@ -100,6 +100,7 @@ namespace StudentApp.ViewModels
                 DependencyService.Get<ILoaderInterface>().Show("");
                 await Global.GetToken();
                 BehaviourDataModel Behaviour = await BehaviourDataAccess.CallAPIToGetBehaviour(Id);
+                Global.studentConfigurationDataModel.VLEBehaviourEventDisplayInformation = await BehaviourDataAccess.GetBehaviourHeadersConfiguration();
                 // Sorted before assignment, so bindings see the ordered list in a single change.
                 // OrderByDescending is stable, so events with equal dates keep the service's
                 // order.

@@ -127,7 +127,7 @@ namespace StudentApp.Views
 
                 var outputBytes = new byte[InputInBytes.Length];
 
-                var decryptedByteCount = decryptStream.Read(outputBytes, 0, outputBytes.Length);
+                var decryptedByteCount = decryptStream.ReadAtLeast(outputBytes, outputBytes.Length, false);
 
                 decrypted.Close();
                 decryptStream.Close();

@@ -307,6 +307,7 @@ namespace StudentApp.Views
 
         private async void Lesson_Tapped(object sender, EventArgs e)
         {
+            await Navigation.PushAsync(new LessonPlans.LessonPlansPage("Lesson Plan"));
         }
 
         private async void Reports_Tapped(object sender, EventArgs e)

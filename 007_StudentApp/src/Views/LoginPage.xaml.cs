@@ -136,7 +136,7 @@ namespace StudentApp.Views
                 MemoryStream memoryStream = new MemoryStream(EncryptedData);
                 CryptoStream cryptoStream = new CryptoStream(memoryStream, Decryptor, CryptoStreamMode.Read);
                 byte[] PlainText = new byte[EncryptedData.Length];
-                int DecryptedCount = cryptoStream.Read(PlainText, 0, PlainText.Length);
+                int DecryptedCount = cryptoStream.ReadAtLeast(PlainText, PlainText.Length, false);
                 memoryStream.Close();
                 cryptoStream.Close();
                 return Encoding.Unicode.GetString(PlainText, 0, DecryptedCount);

@@ -149,8 +149,8 @@ namespace StudentApp.Views
                 var reportInfo = e.Item as ReportDataModel;
                 (sender as ListView).SelectedItem = null;
 
-                //Check the user has an active token
-                if (Global.GetToken() != null)
+                //Renew the user's token before the request
+                await Global.GetToken();
                 {
                     string filePath = await _reportDataAccess.LoadReportDetailsAsync(reportInfo.FilePath, reportInfo.FileExtension, reportInfo.IsEncrypted);
 

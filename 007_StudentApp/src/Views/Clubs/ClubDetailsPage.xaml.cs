@@ -57,10 +57,11 @@ namespace StudentApp.Views.Clubs
                 _clubInfo.ClubInformation.MembershipLimit.ToString();
 
             // Free spaces are the limit minus reserved spaces minus enrolled pupils. For example,
-            // a limit of 20 with 2 reserved and 15 pupils shows 3.
+            // a limit of 20 with 2 reserved and 15 pupils shows 3; none left shows "Full".
+            int spaces = _clubInfo.ClubInformation.MembershipLimit - clubInfo.ClubInformation.ReservedSpaces - clubInfo.ClubInformation.StudentCount;
             lblSpacesAvailableValue.Text = _clubInfo.ClubInformation.MembershipLimit == -1 ?
                         unlimited :
-                        (_clubInfo.ClubInformation.MembershipLimit - clubInfo.ClubInformation.ReservedSpaces - clubInfo.ClubInformation.StudentCount).ToString();
+                        spaces > 0 ? spaces.ToString() : _full;
 
             lblPupilValue.Text = Global.SelectedUserDetailModel.FullName;
             lblDescriptionValue.Text = _clubInfo.ClubInformation.CollectionDescription;

@@ -146,7 +146,7 @@ namespace StudentApp.Views.Homework
             // a reload.
             Messages.Clear();
             List<HomeworkMessageModel> messages = await HomeworkDataAccess.GetHomeworkMessages(_homework.ID, userId);
-            foreach (HomeworkMessageModel item in messages)
+            foreach (HomeworkMessageModel item in messages ?? new List<HomeworkMessageModel>())
             {
                 // Instant must be in "yyyy-MM-ddTHH:mm:ss" invariant format, or ParseExact throws.
                 DateTime date = DateTime.ParseExact(item.Instant, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);

@@ -419,7 +419,7 @@ namespace StudentApp.Views.Homework
                 var responseComment = LocalizationResourceManager.Current["HomeworkSubmissionPage_HomeworkSubmitted"];
                 // Homework not yet Submitted or Marked always sends the comment call, even with no
                 // comment change, so the first submission is recorded on the server.
-                if ((this.ViewModel.HomeworkModel != null) && (this.ViewModel.HomeworkModel.Status != null) && (this.ViewModel.HomeworkModel.Status.ToString() != "Submitted") && (this.ViewModel.HomeworkModel.Status.ToString() != "Marked"))
+                if ((this.ViewModel.HomeworkModel != null) && (this.ViewModel.HomeworkModel.Status != null) && (this.ViewModel.HomeworkModel.Status.ToString() != "SUBMITTED") && (this.ViewModel.HomeworkModel.Status.ToString() != "MARKED"))
                 {
                     ViewModel.IsCommentChanged = true;
                 }

@@ -29,6 +29,7 @@ namespace StudentApp.Views.LessonPlans
                 if (e.SelectedItem == null) return;
                 var item = e.SelectedItem;
                 (sender as ListView).SelectedItem = null;
+                Navigation.PushModalAsync(new LessonDetailPage(item as LessonListDataModel));
                 (sender as ListView).IsEnabled = false;
                 (sender as ListView).IsEnabled = true;
             } catch (Exception ex) {

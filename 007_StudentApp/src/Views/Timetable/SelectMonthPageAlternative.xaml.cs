@@ -327,16 +327,15 @@ namespace StudentApp.Views.Timetable
         }
 
         /// <summary>
-        /// This handler only logs. The close button does not dismiss the page; only picking a month
-        /// closes it.
+        /// Closes the page without picking a month, so the timetable keeps its month.
         /// </summary>
         private async void OnClose(object sender, EventArgs e)
         {
             Log.Information("SelectMonthPageAlternative: OnClose started");
             try
             {
-                // Skip popup close to prevent iOS 17 crash
-                Log.Information("SelectMonthPageAlternative: OnClose - skipping popup close to prevent iOS 17 crash");
+                // Close the modal page (not the popup) to avoid the iOS 17 crash, as a month pick does
+                await Navigation.PopModalAsync();
 
                 Log.Information("SelectMonthPageAlternative: OnClose completed successfully");
             }
