@@ -101,6 +101,7 @@ namespace FormsHost
             QuitRequested = false;
             return Capture(() =>
             {
+                HostLoop.Restart();
                 App = (create ?? AppWiring.CreateApp)();
                 App.NavigationProxy.Inner = new HostNavigation(App);
                 App.SendStart();

@@ -71,11 +71,31 @@ namespace FormsHost
             Signal.Set();
         }
 
-        internal static void OperationStarted() => Interlocked.Increment(ref pendingOperations);
-
-        internal static void OperationCompleted()
+        /// <summary>
+        /// A new app start: async void work that the previous app left waiting (an alert nobody
+        /// answered) no longer counts as pending, as on a phone where that app has been closed.
+        /// </summary>
+        public static void Restart()
         {
-            Interlocked.Decrement(ref pendingOperations);
+            Context = new HostSynchronizationContext();
+            SynchronizationContext.SetSynchronizationContext(Context);
+            Interlocked.Exchange(ref pendingOperations, 0);
+        }
+
+        internal static void OperationStarted(HostSynchronizationContext from)
+        {
+            if (from == Context)
+            {
+                Interlocked.Increment(ref pendingOperations);
+            }
+        }
+
+        internal static void OperationCompleted(HostSynchronizationContext from)
+        {
+            if (from == Context)
+            {
+                Interlocked.Decrement(ref pendingOperations);
+            }
             Signal.Set();
         }
 
@@ -250,9 +270,9 @@ namespace FormsHost
             }
         }
 
-        public override void OperationStarted() => HostLoop.OperationStarted();
+        public override void OperationStarted() => HostLoop.OperationStarted(this);
 
-        public override void OperationCompleted() => HostLoop.OperationCompleted();
+        public override void OperationCompleted() => HostLoop.OperationCompleted(this);
 
         public override SynchronizationContext CreateCopy() => this;
     }

@@ -52,6 +52,9 @@ public sealed class HostPlatform
     public Application Application { get; private set; }
     public Window Window { get; private set; }
 
+    /// <summary>True once the app has asked to quit.</summary>
+    public bool HasQuit { get; private set; }
+
     /// <summary>Where the stand-ins print what the phone would do (open a browser, dial...).</summary>
     public TextWriter Output { get; set; } = Console.Out;
 
@@ -65,6 +68,8 @@ public sealed class HostPlatform
         var window = (Window)application.CreateWindow(new ActivationState(Context));
         window.Handler = new HostWindowHandler(Context);
         Application = (Application)application;
+        // Application.Quit() asks the application's handler to "Terminate"; the phone then closes the app.
+        Application.Handler = new HostWindowHandler(Context, command => HasQuit |= command == "Terminate");
         Window = window;
         ((IWindow)window).Created();
         ((IWindow)window).Activated();
@@ -151,9 +156,12 @@ public sealed class HostPlatform
     /// MauiContext that the window, its alert manager and its navigation ask for.</summary>
     sealed class HostWindowHandler : IElementHandler
     {
-        public HostWindowHandler(IMauiContext context)
+        readonly Action<string> invoke;
+
+        public HostWindowHandler(IMauiContext context, Action<string> invoke = null)
         {
             MauiContext = context;
+            this.invoke = invoke;
         }
 
         public object PlatformView => null;
@@ -163,7 +171,7 @@ public sealed class HostPlatform
         public void SetMauiContext(IMauiContext mauiContext) => MauiContext = mauiContext;
         public void SetVirtualView(IElement view) => VirtualView = view;
         public void UpdateValue(string property) { }
-        public void Invoke(string command, object args = null) { }
+        public void Invoke(string command, object args = null) => invoke?.Invoke(command);
         public void DisconnectHandler() => VirtualView = null;
     }
 }

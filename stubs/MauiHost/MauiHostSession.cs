@@ -112,6 +112,11 @@ public sealed class MauiHostSession
             output.WriteLine("! " + (e is System.Reflection.TargetInvocationException { InnerException: not null } t ? t.InnerException.Message : e.Message));
         }
         Settle();
+        if (platform.HasQuit)
+        {
+            output.WriteLine("[device] the app has quit");
+            return false;
+        }
         Show();
         return true;
     }

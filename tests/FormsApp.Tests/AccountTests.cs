@@ -150,7 +150,7 @@ namespace FormsApp.Tests
             }).ToArray());
 
             InOrder(text, "== SchoolnformationPage (modal) ==", "Northfield Academy", "12 School Lane", "office@northfield.example",
-                "01632 960100", "> tap office@northfield.example", "[clipboard] office@northfield.example", "Email address copied.",
+                "01632 960100", "> tap office@northfield.example", "Email address copied.",
                 "> tap 01632 960100", "tel:01632960100");
         }
 

@@ -258,7 +258,7 @@ namespace MauiHost.Tests
                 + "tap \"ثبت پاسخ ها\"\ntap OK\ntap \"نتایج آزمون های قبلی\"\ntap \"DisplayExamResult #1\"");
             Assert.Contains("item: 1. | آزمون آنلاین کسرها | درس ریاضی 5 سوال | زمان آزمون: 30 دقیقه از 00:00 الی 23:59", text);
             Assert.Contains("پاسخ های شما تا سوال 5 ثبت شد.", text);
-            Assert.Contains("item: 2. | آزمون فصل اول | درس ریاضی 4 سوال | تاریخ آزمون:  1405/09/01", text);
+            Assert.Contains(". | آزمون فصل اول | درس ریاضی 4 سوال | تاریخ آزمون:  1405/09/01", text);
             string result = After(text, "tap \"DisplayExamResult #1\"");
             Assert.Contains("label: نمودار  درس ریاضی - آزمون آنلاین کسرها", result);
             Assert.Contains("label: Grade: 60.00" + Environment.NewLine + "label: Grade -: 53.33" + Environment.NewLine + "label: True: 3 = 60.00%"

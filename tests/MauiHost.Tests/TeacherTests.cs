@@ -50,7 +50,7 @@ namespace MauiHost.Tests
         /// <summary>The number of the list row that holds the text (the N of a row's "button #N").</summary>
         static int Row(string screen, string text)
         {
-            string before = screen.Substring(0, screen.IndexOf(text, StringComparison.Ordinal));
+            string before = screen.Substring(0, screen.IndexOf("| " + text, StringComparison.Ordinal));
             return before.Split("item: ").Length - 1;
         }
 
@@ -66,7 +66,9 @@ namespace MauiHost.Tests
             Assert.Contains("پیام جدید: " + note + Environment.NewLine + "    ثبت توسط: حسن محمدی", text);
             Assert.Contains("label: پایه هفتم کلاس 702 , درس ریاضی", After(text, "tap OK"));
             Assert.Equal("#FF0000", File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("MAUIHOST_DATA"), "BackgroundColor.txt")));
-            Teacher("tap \"Set Default Color ...\"", course: "کلاس 702");
+            string exit = Teacher("tap \"Set Default Color ...\"\ntap exit.png\ntap لغو\ntap exit.png\ntap بله", course: "کلاس 702");
+            Assert.Contains("== منوی اصلی ==", After(exit, "tap لغو"));
+            Assert.Contains("[device] the app has quit", After(exit, "tap بله"));
         }
 
         [Fact]
@@ -77,7 +79,7 @@ namespace MauiHost.Tests
                 + "tap \"نمره کلاسی\"\ntype نمره 17.5\ntype توضیح \"" + note + "\"\ntap save.png\ntap OK\n"
                 + "tap \"لیست نمرات\"\ntap \"مهدی کریمی\"\ntap \"edit.png #2\"\ntap بله\ntap OK\n"
                 + "tap \"edit.png #2\"\ntype \"پیام خود را وارد کنید:\" 19\ntap بله\ntap OK\ntap \"Delete.png #1\"\ntap بله\ntap OK\n"
-                + "back\ntap \"پیشرفت تحصیلی\"\ntap \"رتبه در کلاس\"", course: "کلاس 702");
+                + "back\ntap \"پیشرفت تحصیلی\"\ntap \"رتبه در کلاس\"\ntype \"از تاریخ\" " + Today + "\ntap BtnClass", course: "کلاس 702");
             Assert.Contains("نمره 12 برای مهدی کریمی ثبت شد.", text);
             Assert.Contains("نمره 17.5 برای مهدی کریمی ثبت شد.", text);
             Assert.Contains("item: 1. | " + Today + " | 12 | قابل قبول | نمره آزمون", text);
@@ -91,6 +93,7 @@ namespace MauiHost.Tests
             string progress = After(text, "tap \"رتبه در کلاس\"");
             Assert.Contains("item: 1 | 17.50 | 2 | مهدی کریمی", progress);
             Assert.Contains("label: " + Today + ": 19.00", progress);
+            Assert.Contains("item: 1 | 19.00 | 1 | مهدی کریمی", After(text, "tap BtnClass"));
         }
 
         [Fact]
@@ -99,7 +102,7 @@ namespace MauiHost.Tests
             string text = Teacher("tap medal.png\ntype \"1 امتیاز\" 4\ntap save.png\ntap OK\ntype StepperPoints 3\ntap \"ثبت برای همه\"\ntap OK\n"
                 + "tap \"لیست امتیازات\"\ntap \"مهدی کریمی\"\ntap \"Delete.png #1\"\ntap بله\ntap OK", course: "کلاس 702");
             Assert.Contains("4 امتیاز برای مهدی کریمی ثبت شد.", text);
-            Assert.Contains("3 امتیاز برای 1 دانش آموز ثبت شد.", text);
+            Assert.Contains("3 امتیاز برای مهدی کریمی ثبت شد.", text);
             Assert.Contains("item: 1. | مهدی کریمی | 2 | 7 امتیاز", text);
             Assert.Contains("item: 2. | " + Today + " | درس ریاضی | 3", text);
             Assert.Contains("امتیاز حذف شد.", text);
@@ -215,7 +218,7 @@ namespace MauiHost.Tests
                 + "tap SaveHomeWork\ntap OK\ntype StartTime 09:00\ntap IsNegativePoint\ntap SaveHomeWork\ntap OK\ntap آزمونها\n"
                 + "tap \"keyword.png #2\"\ntap \"1 #1\"\ntap \"2 #2\"\ntap \"4 #3\"\ntap \"بررسی صحت ثبت کلید\"\ntap OK\nback\ntap \"keyword.png #2\"\nback\n"
                 + "tap \"users.png #3\"\ntap \"detail.png #1\"\nback\ntap \"ثبت نمره از 20\"\ntap بله\ntap OK\n"
-                + "back\nback\nback\ntap grades.png\ntap \"لیست نمرات\"\ntap \"سارا احمدی\"");
+                + "back\ntap \"delete.png #2\"\ntap بله\ntap OK\nback\nback\ntap grades.png\ntap \"لیست نمرات\"\ntap \"سارا احمدی\"");
             Assert.Contains("ساعت شروع باید پیش از ساعت پایان باشد.", text);
             Assert.Contains("آزمون ثبت شد، کلید سوال ها را وارد کنید.", text);
             Assert.Contains("item: 2. | " + Today + " | " + title + " | از ساعت 09:00 الی 10:00 به مدت 20 دقیقه | تعداد سوال 3 و نمره منفی  دارد", text);
@@ -225,6 +228,8 @@ namespace MauiHost.Tests
             Assert.Contains("item: 2. | رتبه 2 | علی رضایی | نمره بدون منفی 50", text);
             Assert.Contains("item: سوال 2 | پاسخ: 2 | کلید: 3 | غلط", text);
             Assert.Contains("نمره آزمون 2 دانش آموز از 20 در دفتر نمره ثبت شد.", text);
+            Assert.Contains("آزمون حذف شد.", text);
+            Assert.DoesNotContain(title, After(text, "tap OK"));
             Assert.Contains("| 1405/09/01 | 15 | خوب | نمره آزمون | آزمون آنلاین: آزمون فصل اول", After(text, "tap \"سارا احمدی\""));
         }
 

@@ -100,7 +100,6 @@ namespace StudentApp.ViewModels
                 DependencyService.Get<ILoaderInterface>().Show("");
                 await Global.GetToken();
                 BehaviourDataModel Behaviour = await BehaviourDataAccess.CallAPIToGetBehaviour(Id);
-                Global.studentConfigurationDataModel.VLEBehaviourEventDisplayInformation = await BehaviourDataAccess.GetBehaviourHeadersConfiguration();
                 // Sorted before assignment, so bindings see the ordered list in a single change.
                 // OrderByDescending is stable, so events with equal dates keep the service's
                 // order.
@@ -119,6 +118,8 @@ namespace StudentApp.ViewModels
                     ListViewIsVisible = true;
                     LabelIsVisible = false;
                 }
+                // The detail popup shows the fields that the school's behaviour columns switch on.
+                Global.studentConfigurationDataModel.VLEBehaviourEventDisplayInformation = await BehaviourDataAccess.GetBehaviourHeadersConfiguration();
 
                 DependencyService.Get<ILoaderInterface>().Hide();
 
