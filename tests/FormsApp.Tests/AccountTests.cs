@@ -38,6 +38,25 @@ namespace FormsApp.Tests
         }
 
         [Fact]
+        public void OutdatedAppStaysOnTheSplashAndIsSentToTheStore()
+        {
+            string minimum = VleServer.Store.Str(VleServer.Store.Data, "StudentAppMinimumVersion");
+            VleServer.Store.Data["StudentAppMinimumVersion"] = "9.0";
+            string text;
+            try
+            {
+                text = portal.Run("tap OK");
+            }
+            finally
+            {
+                VleServer.Store.Data["StudentAppMinimumVersion"] = minimum;
+            }
+
+            InOrder(text, "== AppUpdatePage ==", "Please update the app to the latest version to continue.", "> tap OK", "== AppUpdatePage ==");
+            Assert.DoesNotContain("== FirstPinPage ==", text);
+        }
+
+        [Fact]
         public void SignInChecksTheFieldsThenLandsOnTheDashboard()
         {
             string text = portal.Run(PinSet.Concat(new[]
@@ -80,20 +99,25 @@ namespace FormsApp.Tests
         }
 
         [Fact]
-        public void MagicLinkIsSentAndOpeningItSignsIn()
+        public void MagicLinkIsSentAndOpeningItAddsTheAccountOrSignsIn()
         {
             string log = ServerLog(() =>
             {
-                string sent = portal.Run(PinSet.Concat(new[]
+                string sent = portal.Run(SignIn("ben.hall", "banana456").Concat(new[]
                 {
-                    "tap Magic link", "type \"School ID\" 100100", "type Email alice.green@northfield.example", "tap Continue"
+                    "tap Account", "tap Switch account", "tap add_account.png", "tap Magic link", "type \"School ID\" 100100",
+                    "type Email alice.green@northfield.example", "tap Continue"
                 }).ToArray());
                 InOrder(sent, "> tap Continue", "A magic link has been sent to your email address.");
             });
             string link = Regex.Match(log, @"http://\S+/MagicLink\?link=\S+").Value;
             Assert.False(string.IsNullOrEmpty(link), log);
 
-            string text = portal.Run(new[] { "link " + link }.Concat(PinSet).ToArray());
+            string text = portal.Restart("link " + link, "type #1 12345");
+
+            InOrder(text, "== SwitchAccountPage ==", "ben.hall", "alice.green");
+
+            text = portal.Run(new[] { "link " + link }.Concat(PinSet).ToArray());
 
             InOrder(text, "== LandingPage ==", "Alice Green");
         }

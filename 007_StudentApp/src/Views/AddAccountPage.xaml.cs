@@ -107,7 +107,7 @@ namespace StudentApp.Views
                 LoggerHelper.LogException(e);
             }
         }
-        private static string Password = "<DEEP_LINK_PASSWORD>";
+        private static string Password = "PLACEHOLDER_DEEPLINK_KEY";
         public static string decrypt(string InputText)
         {
             try
