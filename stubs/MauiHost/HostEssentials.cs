@@ -2,7 +2,8 @@
 // picker (asks for a path on the terminal), launcher, browser, map and phone dialer (print what
 // would open), the app's data and cache folders, and the location (MAUIHOST_LOCATION "lat,lon").
 // Essentials has no public setter for these, so they go in through its internal static
-// SetDefault/SetCurrent methods (one reflection call each, in Install).
+// SetDefault/SetCurrent methods (one reflection call each, in Install); reading a picked file
+// (FileResult.OpenReadAsync) has no such method and is patched in with Lib.Harmony.
 using System.Reflection;
 using HarmonyLib;
 using Microsoft.Maui.ApplicationModel.Communication;
@@ -24,8 +25,10 @@ static class HostEssentials
         Set(typeof(Geolocation), "SetDefault", device);
         // FileBase.OpenReadAsync has no setter to hand a service to: its platform part throws in
         // the plain net10.0 build, so the phone's part (open the picked file) is patched in.
-        var harmony = new HarmonyLib.Harmony("MauiHost");
-        harmony.Patch(AccessTools.Method(typeof(FileBase), "PlatformOpenReadAsync"), prefix: new HarmonyMethod(typeof(HostEssentials), nameof(OpenRead)));
+        if (!HarmonyLib.Harmony.HasAnyPatches("MauiHost"))
+        {
+            new HarmonyLib.Harmony("MauiHost").Patch(AccessTools.Method(typeof(FileBase), "PlatformOpenReadAsync"), prefix: new HarmonyMethod(typeof(HostEssentials), nameof(OpenRead)));
+        }
     }
 
     static bool OpenRead(FileBase __instance, ref Task<Stream> __result)

@@ -1,7 +1,8 @@
 // Stand-in for the platform part of a MAUI app (what MauiApplication/MauiUIApplicationDelegate and
 // the window handler do on a phone): builds the app through its own MauiProgram, creates its
 // window through IApplication.CreateWindow with an activation state, gives the window a handler
-// with no native view, and answers alerts, action sheets and prompts as pending requests.
+// with no native view (the application one notes its Quit), and answers alerts, action sheets and
+// prompts as pending requests.
 using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls.Internals;

@@ -51,7 +51,7 @@ namespace FormsApp.Tests
         {
             string text = RunSignedIn("tap Events");
 
-            Assert.Contains("Year 9 options evening\n  14/01/2027 | 18:30", Screen(text, "> tap Events"));
+            Assert.Contains("Year 9 options evening\n  " + PortalFixture.Day(2027, 1, 14) + " | 18:30", Screen(text, "> tap Events"));
         }
 
         [Fact]
@@ -63,7 +63,7 @@ namespace FormsApp.Tests
                 "tap News", "tap Winter concert", "tap Close", "tap Dashboard");
 
             Assert.Contains("News (2)", Screen(text, "> tap Continue"));
-            Assert.Contains("Winter concert\n  08/12/2026", Screen(text, "> tap News"));
+            Assert.Contains("Winter concert\n  " + PortalFixture.Day(2026, 12, 8), Screen(text, "> tap News"));
             Assert.Contains("The winter concert is on 17 December", Screen(text, "> tap Winter concert"));
             string dashboard = Screen(text, "> tap Dashboard");
             Assert.Contains(" News Bookmark", dashboard);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -28,6 +29,15 @@ namespace FormsApp.Tests
             "type #1 12345", "type #1 12345", "tap Username and password",
             "type \"School ID\" 100100", "type Username alice.green", "type Password apple123", "tap Continue"
         };
+
+        /// <summary>
+        /// The day the portal shows for a seed date of vle-data.json (moved by Store.Shift), as
+        /// "dd/MM/yyyy" or in another format.
+        /// </summary>
+        public static string Day(int year, int month, int day, string format = "dd/MM/yyyy")
+        {
+            return (new DateTime(year, month, day) + VleServer.Store.Shift).ToString(format, CultureInfo.CurrentCulture);
+        }
 
         private readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
         private string phone;

@@ -40,18 +40,21 @@ namespace FormsApp.Tests
             string text = RunSignedIn("tap Exams", "tap English reading test", "back", "back", "tap ExamTimetable", "tap Past", "tap Upcoming");
 
             Assert.Contains("Result 1\n85%\nResult 2\nN/A", Screen(text, "tap English reading test"));
-            Assert.Contains("• Mathematics end of term\n  15/12/2026 | 09:00 | B12\n  Sports hall\n  60", Screen(text, "tap Past") + Screen(text, "tap Upcoming"));
+            Assert.Contains("• Mathematics end of term\n  " + PortalFixture.Day(2026, 12, 15) + " | 09:00 | B12\n  Sports hall\n  60", Screen(text, "tap Past") + Screen(text, "tap Upcoming"));
         }
 
         [Fact]
         public void PickingAMonthMovesTheTimetableAndCloseKeepsIt()
         {
-            string text = RunSignedIn("tap Timetable", "tap arrow_down.png", "tap January", "tap 5", "tap arrow_down.png", "tap close.png");
+            // The first day of the spring term (a Tuesday in the seed).
+            string month = PortalFixture.Day(2027, 1, 5, "MMMM");
+            string day = PortalFixture.Day(2027, 1, 5, "%d");
+            string text = RunSignedIn("tap Timetable", "tap arrow_down.png", "tap " + month, "tap " + day, "tap arrow_down.png", "tap close.png");
 
-            Assert.Contains("• 7A Eng  |  English\n  E4\n  Ms R. Patel\n  P1 (09:00)", Screen(text, "tap 5"));
+            Assert.Contains("• 7A Eng  |  English\n  E4\n  Ms R. Patel\n  P1 (09:00)", Screen(text, "tap " + day));
             string closed = Screen(text, "tap close.png");
             Assert.Contains("== TimetablePage ==", closed);
-            Assert.Contains("January  (tap)", closed);
+            Assert.Contains(month + "  (tap)", closed);
         }
 
         [Fact]
@@ -71,7 +74,7 @@ namespace FormsApp.Tests
             string screen = Screen(text, "tap Attendance");
             Assert.Contains("chart: 27 (#ffc6efce), 1 (#ffffeb9c), 2 (#ffbdd7ee), 1 (#ffffc7ce)", screen);
             Assert.Contains("Present\n84.4 %", screen);
-            Assert.Contains("• 07/12/2026 | Period P3\n  7A Sci | Science", screen);
+            Assert.Contains("• " + PortalFixture.Day(2026, 12, 7) + " | Period P3\n  7A Sci | Science", screen);
         }
 
         [Fact]
