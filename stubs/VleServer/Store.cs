@@ -1,5 +1,9 @@
 // Stand-in for the school portal's data: the in-memory store behind stubs/VleServer, seeded from
-// vle-data.json. Nothing is written back to the file; a restart starts from the seed again.
+// vle-data.json. Nothing is written back to the file; a restart starts from the seed again. The
+// file's "seedDate" names the day its dates were written for: at load every date (yyyy-MM-dd or
+// yyyy-MM-ddTHH:mm:ss) is moved by the whole weeks from that day to today (Shift), so the weekdays,
+// terms and timetables stay aligned and the data stays as current as on the day it was written.
+using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -13,12 +17,41 @@ namespace VleServer
 
         public static JsonObject Data;
 
+        /// <summary>How far the seed's dates were moved at load (whole weeks).</summary>
+        public static TimeSpan Shift;
+
+        private static readonly string[] dateForms = { "yyyy-MM-dd", "yyyy-MM-dd'T'HH:mm:ss" };
+
         // Issued access token -> (user id, expiry in UTC).
         private static readonly Dictionary<string, (int UserId, DateTime Expires)> tokens = new Dictionary<string, (int, DateTime)>();
 
         public static void Load(string path)
         {
             Data = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+            DateTime seed = Date(Data, "seedDate");
+            Shift = seed == DateTime.MinValue ? TimeSpan.Zero : TimeSpan.FromDays((DateTime.Today - seed).Days / 7 * 7);
+            Move(Data);
+        }
+
+        /// <summary>
+        /// Moves every date string under node by Shift, keeping its form.
+        /// </summary>
+        private static void Move(JsonNode node)
+        {
+            IEnumerable<JsonNode> children = node is JsonObject o ? o.Select(p => p.Value) : node as JsonArray ?? Enumerable.Empty<JsonNode>();
+            foreach (JsonNode child in children.ToList())
+            {
+                string s = child is JsonValue value && value.TryGetValue(out string text) ? text : null;
+                string form = dateForms.FirstOrDefault(f => DateTime.TryParseExact(s, f, CultureInfo.InvariantCulture, DateTimeStyles.None, out _));
+                if (form != null)
+                {
+                    child.ReplaceWith((DateTime.ParseExact(s, form, CultureInfo.InvariantCulture) + Shift).ToString(form, CultureInfo.InvariantCulture));
+                }
+                else
+                {
+                    Move(child);
+                }
+            }
         }
 
         /// <summary>

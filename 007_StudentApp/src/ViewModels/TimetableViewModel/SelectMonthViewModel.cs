@@ -141,18 +141,27 @@ namespace StudentApp.ViewModels.TimetableViewModel
                             Records.Add(test[i]);
                         }
 
-                        // A week that spans two months also adds the end month, but the same
-                        // record object is reused and overwritten. If it was already added for the
-                        // start month, that entry now shows the end month too. The year is kept
-                        // from the start date, so a week crossing into January is filed under the
-                        // old year.
+                        // A week that spans two months also adds the end month, as its own record
+                        // with the end date's year, so a week crossing into January is filed under
+                        // the new year.
                         if (test[i].WeekStartDate.Month != test[i].WeekEndDate.Month)   //Add the Week end date's month name to the list also, if its different from start month's number
                         {
-                            test[i].MonthNumber = (test[i].WeekEndDate).Month;
-                            test[i].Name = culture.DateTimeFormat.GetMonthName(test[i].WeekEndDate.Month);
-                            if (!Records.Any(r => r.MonthNumber == test[i].MonthNumber && r.YearNumber == test[i].YearNumber))
+                            WeekRecord endMonth = new WeekRecord
                             {
-                                Records.Add(test[i]);
+                                WeekID = test[i].WeekID,
+                                WeekNumber = test[i].WeekNumber,
+                                TermNumber = test[i].TermNumber,
+                                WeekStartDate = test[i].WeekStartDate,
+                                WeekEndDate = test[i].WeekEndDate,
+                                FirstNormalDay = test[i].FirstNormalDay,
+                                LastNormalDay = test[i].LastNormalDay,
+                                YearNumber = test[i].WeekEndDate.Year,
+                                MonthNumber = test[i].WeekEndDate.Month,
+                                Name = culture.DateTimeFormat.GetMonthName(test[i].WeekEndDate.Month)
+                            };
+                            if (!Records.Any(r => r.MonthNumber == endMonth.MonthNumber && r.YearNumber == endMonth.YearNumber))
+                            {
+                                Records.Add(endMonth);
                             }
                         }
                     }
