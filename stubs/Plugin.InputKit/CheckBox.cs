@@ -6,7 +6,7 @@ using Xamarin.Forms;
 
 namespace Plugin.InputKit.Shared.Controls
 {
-    public class CheckBox : ContentView
+    public class CheckBox : StateButtonView
     {
         public enum CheckType
         {
@@ -14,82 +14,10 @@ namespace Plugin.InputKit.Shared.Controls
             Cross
         }
 
-        public static readonly BindableProperty IsCheckedProperty =
-            BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay,
-                propertyChanged: (bindable, oldValue, newValue) =>
-                {
-                    var checkBox = (CheckBox)bindable;
-                    checkBox.UpdateButton();
-                    checkBox.CheckChanged?.Invoke(checkBox, EventArgs.Empty);
-                });
-
-        public static readonly BindableProperty TextProperty =
-            BindableProperty.Create(nameof(Text), typeof(string), typeof(CheckBox), string.Empty,
-                propertyChanged: (bindable, oldValue, newValue) => ((CheckBox)bindable).UpdateButton());
-
-        public static readonly BindableProperty TextColorProperty =
-            BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(CheckBox), Color.Default,
-                propertyChanged: (bindable, oldValue, newValue) => ((CheckBox)bindable).button.TextColor = (Color)newValue);
-
-        public static readonly BindableProperty TextFontSizeProperty =
-            BindableProperty.Create(nameof(TextFontSize), typeof(double), typeof(CheckBox), 14.0,
-                propertyChanged: (bindable, oldValue, newValue) => ((CheckBox)bindable).button.FontSize = (double)newValue);
-
-        public static readonly BindableProperty ColorProperty =
-            BindableProperty.Create(nameof(Color), typeof(Color), typeof(CheckBox), Color.Default);
-
         public static readonly BindableProperty TypeProperty =
             BindableProperty.Create(nameof(Type), typeof(CheckType), typeof(CheckBox), CheckType.Material);
 
-        private readonly Button button = new Button();
-
-        public CheckBox()
-        {
-            button.Clicked += (sender, e) =>
-            {
-                if (IsEnabled)
-                {
-                    IsChecked = !IsChecked;
-                }
-            };
-            UpdateButton();
-            Content = button;
-        }
-
         public event EventHandler CheckChanged;
-
-        public bool IsChecked
-        {
-            get => (bool)GetValue(IsCheckedProperty);
-            set => SetValue(IsCheckedProperty, value);
-        }
-
-        public string Text
-        {
-            get => (string)GetValue(TextProperty);
-            set => SetValue(TextProperty, value);
-        }
-
-        public Color TextColor
-        {
-            get => (Color)GetValue(TextColorProperty);
-            set => SetValue(TextColorProperty, value);
-        }
-
-        public double TextFontSize
-        {
-            get => (double)GetValue(TextFontSizeProperty);
-            set => SetValue(TextFontSizeProperty, value);
-        }
-
-        /// <summary>
-        /// The colour of the box.
-        /// </summary>
-        public Color Color
-        {
-            get => (Color)GetValue(ColorProperty);
-            set => SetValue(ColorProperty, value);
-        }
 
         /// <summary>
         /// The mark drawn in a checked box: a tick (Material) or a cross.
@@ -100,9 +28,19 @@ namespace Plugin.InputKit.Shared.Controls
             set => SetValue(TypeProperty, value);
         }
 
-        private void UpdateButton()
+        protected override string Mark(bool isChecked)
         {
-            button.Text = (IsChecked ? "[x] " : "[ ] ") + Text;
+            return isChecked ? "[x] " : "[ ] ";
+        }
+
+        protected override void OnTapped()
+        {
+            IsChecked = !IsChecked;
+        }
+
+        protected override void OnCheckedChanged()
+        {
+            CheckChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }
