@@ -528,12 +528,23 @@ sealed class TextRenderer
         }
     }
 
-    /// <summary>The text of the label next to a view in its layout, which names a switch or check box.</summary>
+    /// <summary>
+    /// The text of the label that names a switch or check box: in a grid the one in its own row and
+    /// column, else the label next to it in its layout.
+    /// </summary>
     static string Beside(View view)
     {
         if (view.Parent is not Layout layout)
         {
             return null;
+        }
+        if (layout is Grid)
+        {
+            var cell = layout.Children.OfType<Label>().FirstOrDefault(l => Grid.GetRow(l) == Grid.GetRow(view) && Grid.GetColumn(l) == Grid.GetColumn(view));
+            if (cell != null)
+            {
+                return cell.Text;
+            }
         }
         int index = layout.Children.IndexOf(view);
         var next = index + 1 < layout.Children.Count ? layout.Children[index + 1] as Label : null;

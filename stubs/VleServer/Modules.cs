@@ -275,8 +275,17 @@ namespace VleServer
                 return Task.FromResult(Results.Json(list));
             });
 
+            // The page lists these details as absences: present marks are counted in the summary only.
             Program.Authed(app, "GET", "/api/v1/students/{sid:int}/vle/attendance", (ctx, user) =>
-                Task.FromResult(Mine(ctx, user) ? Results.Json(Attendance(Store.Int(user, "Id"))) : Results.StatusCode(403)));
+            {
+                if (!Mine(ctx, user))
+                {
+                    return Task.FromResult(Results.StatusCode(403));
+                }
+                JsonObject attendance = Attendance(Store.Int(user, "Id"));
+                attendance["AttendanceDetails"].AsArray().RemoveAll(a => Store.Str(a.AsObject(), "Category") == "Present");
+                return Task.FromResult(Results.Json(attendance));
+            });
 
             // Behaviour events with counts by event and by event type.
             Program.Authed(app, "GET", "/api/v1/students/{sid:int}/vle/behaviour", (ctx, user) =>

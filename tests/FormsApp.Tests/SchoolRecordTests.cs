@@ -75,6 +75,7 @@ namespace FormsApp.Tests
             Assert.Contains("chart: 27 (#ffc6efce), 1 (#ffffeb9c), 2 (#ffbdd7ee), 1 (#ffffc7ce)", screen);
             Assert.Contains("Present\n84.4 %", screen);
             Assert.Contains("• " + PortalFixture.Day(2026, 12, 7) + " | Period P3\n  7A Sci | Science", screen);
+            Assert.Equal(5, Regex.Matches(screen, "image: cross.png").Count);
         }
 
         [Fact]

@@ -215,7 +215,7 @@ namespace MauiHost.Tests
         {
             string title = Unique("آزمون تستی");
             string text = Teacher("tap exam.png\ntype Title \"" + title + "\"\ntype StartTime 11:00\ntype EndTime 10:00\ntype ExamDuration 20\ntype QuestionCount 3\n"
-                + "tap SaveHomeWork\ntap OK\ntype StartTime 09:00\ntap IsNegativePoint\ntap SaveHomeWork\ntap OK\ntap آزمونها\n"
+                + "tap SaveHomeWork\ntap OK\ntype StartTime 09:00\ntap \"نمره منفی\"\ntap SaveHomeWork\ntap OK\ntap آزمونها\n"
                 + "tap \"keyword.png #2\"\ntap \"1 #1\"\ntap \"2 #2\"\ntap \"4 #3\"\ntap \"بررسی صحت ثبت کلید\"\ntap OK\nback\ntap \"keyword.png #2\"\nback\n"
                 + "tap \"users.png #3\"\ntap \"detail.png #1\"\nback\ntap \"ثبت نمره از 20\"\ntap بله\ntap OK\n"
                 + "back\ntap \"delete.png #2\"\ntap بله\ntap OK\nback\nback\ntap grades.png\ntap \"لیست نمرات\"\ntap \"سارا احمدی\"");
