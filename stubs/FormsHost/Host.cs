@@ -102,7 +102,10 @@ namespace FormsHost
             return Capture(() =>
             {
                 HostLoop.Restart();
-                App = (create ?? AppWiring.CreateApp)();
+                // Created in a flow of its own, as in a phone's start callback: a culture that the app
+                // sets there stays the threads' default, which a later language change replaces, and is
+                // not pinned to the host's loop.
+                ExecutionContext.Run(ExecutionContext.Capture(), _ => App = (create ?? AppWiring.CreateApp)(), null);
                 App.NavigationProxy.Inner = new HostNavigation(App);
                 App.SendStart();
                 // The first frame: the page that the app opens with (its splash).

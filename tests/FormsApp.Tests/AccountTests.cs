@@ -212,11 +212,11 @@ namespace FormsApp.Tests
 
             InOrder(text, "> tap Save", "Your email address has been updated.", "> tap Change email address",
                 "entry [Enter your email address]: ben.hall@northfield.test", "> tap Change PIN", "Enter your current PIN",
-                "> type #1 12345", "Enter PIN", "Enter your PIN again", "== AccountPage ==", "> tap Yes", "== FirstPinPage ==");
+                "> type #1 12345", "Enter PIN", "Enter your PIN again", "== AccountPage ==", "> tap Yes", "== FirstPinPage ==", "Rhowch eich PIN");
 
-            text = portal.Restart("type #1 12345", "tap OK", "type #1 24680", "tap Account", "tap Change language");
+            text = portal.Restart("type #1 12345", "tap Iawn", "type #1 24680", "tap Cyfrif", "tap Newid iaith");
 
-            InOrder(text, "Please enter the correct PIN.", "> type #1 24680", "== LandingPage ==", "> tap Change language",
+            InOrder(text, "Rhowch y PIN cywir.", "> type #1 24680", "== LandingPage ==", "> tap Newid iaith",
                 "image: language_selected  (tap)\nCymraeg");
         }
 

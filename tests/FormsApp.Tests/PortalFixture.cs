@@ -99,6 +99,9 @@ namespace FormsApp.Tests
                 try
                 {
                     phone = phoneFolder;
+                    // Each start is a new process on the phone: its own language, whatever the last run chose.
+                    CultureInfo.DefaultThreadCurrentCulture = null;
+                    CultureInfo.DefaultThreadCurrentUICulture = null;
                     Environment.SetEnvironmentVariable("ESSENTIALS_DATA_DIR", phoneFolder);
                     var text = new StringBuilder(Host.Start());
                     foreach (string command in commands)

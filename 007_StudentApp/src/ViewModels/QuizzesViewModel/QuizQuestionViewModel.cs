@@ -729,9 +729,10 @@ namespace StudentApp.ViewModels.QuizzesViewModel
                 // Global.CurrentQuizAnswers first, so the submit includes them.
                 SetAnswer();
                 string res = await DataAccess.QuizDataAccess.CallPostQuizSubmitAPI(QuizModel.QuizID, TimeTakenInSeconds, Global.CurrentQuizAnswers);
-                // The attempt call and the alert happen only on this exact response text;
-                // otherwise the quiz closes without telling the student.
-                if (res == "Quiz Submitted Successfully")
+                // The attempt call and the alert happen only on the success reply, which the data
+                // access hands back as the localised Common_QuizSubmitted text; otherwise the quiz
+                // closes without telling the student.
+                if (res == Xamarin.CommunityToolkit.Helpers.LocalizationResourceManager.Current["Common_QuizSubmitted"])
                 {
                     await DataAccess.QuizDataAccess.CallPostQuizAttemptAPI(QuizModel.QuizID);
                     var title = Xamarin.CommunityToolkit.Helpers.LocalizationResourceManager.Current["Common_TimeUp"];

@@ -68,10 +68,11 @@ namespace StudentApp.Views.Quizzes
 				_isBusy = true;
 				DependencyService.Get<ILoaderInterface>().Show("");
 				var response = await QuizDataAccess.CallPostQuizSubmitAPI(ViewModel.QuizModel.QuizID, ViewModel.TimeTakenInSeconds, Global.CurrentQuizAnswers);
-				// Only this exact server reply counts as success; for any other reply the attempt
+				// Only the server's success reply, which the data access hands back as the localised
+				// Common_QuizSubmitted text, counts as success; for any other reply the attempt
 				// call and confirmation are skipped, but the loader is still hidden and the quiz
 				// is still closed.
-				if (response == "Quiz Submitted Successfully")
+				if (response == LocalizationResourceManager.Current["Common_QuizSubmitted"])
 				{
 					await QuizDataAccess.CallPostQuizAttemptAPI(ViewModel.QuizModel.QuizID);
 					string message = LocalizationResourceManager.Current["Common_QuizSubmitted"];
