@@ -67,16 +67,17 @@ namespace StudentSYS.ClassLibrary
             DBConn dbconn = new DBConn();
             string sql = "select coursename,teacherid,coursecredit,term from course where courseid=@courseid";
             SqlParameter[] parameters = { DBConn.Param("@courseid", courseid) };
-            SqlDataReader dr = dbconn.SelectReader(sql, parameters);
-
             Course course = new Course();
 
-            if (dr.Read())
+            using (SqlDataReader dr = dbconn.SelectReader(sql, parameters))
             {
-                course.Coursename = dr.GetString(0);
-                course.Teacherid = dr.GetString(1);
-                course.Coursecredit = dr.GetInt32(2);
-                course.Term = dr.GetString(3);
+                if (dr.Read())
+                {
+                    course.Coursename = dr.GetString(0);
+                    course.Teacherid = dr.GetString(1);
+                    course.Coursecredit = dr.GetInt32(2);
+                    course.Term = dr.GetString(3);
+                }
             }
             course.Courseid = courseid;
 

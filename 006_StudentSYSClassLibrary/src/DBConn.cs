@@ -35,7 +35,7 @@ namespace StudentSYS.ClassLibrary
             conn.Open();
             SqlCommand cmd = conn.CreateCommand();
             cmd.CommandText = sql;
-            dr = cmd.ExecuteReader();
+            dr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
             return dr;
         }
@@ -49,7 +49,7 @@ namespace StudentSYS.ClassLibrary
             SqlCommand cmd = conn.CreateCommand();
             cmd.CommandText = sql;
             cmd.Parameters.AddRange(parameters);
-            dr = cmd.ExecuteReader();
+            dr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 
             return dr;
         }

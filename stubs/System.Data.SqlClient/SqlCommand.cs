@@ -31,9 +31,10 @@ namespace System.Data.SqlClient
             return Inner.ExecuteNonQuery();
         }
 
-        // The rows are read at once and the SQLite reader closed: callers leave their readers
-        // open, and an open SQLite reader would lock the file against later writes.
-        public SqlDataReader ExecuteReader()
+        // The rows are read at once and the SQLite reader closed, so that no open SQLite reader
+        // locks the file against later writes; with CloseConnection, closing the returned reader
+        // closes the connection.
+        public SqlDataReader ExecuteReader(CommandBehavior behavior)
         {
             List<object[]> rows = new List<object[]>();
             using (SqliteDataReader reader = Inner.ExecuteReader())
@@ -45,7 +46,7 @@ namespace System.Data.SqlClient
                     rows.Add(row);
                 }
             }
-            return new SqlDataReader(rows);
+            return new SqlDataReader(rows, (behavior & CommandBehavior.CloseConnection) != 0 ? Inner.Connection : null);
         }
     }
 }

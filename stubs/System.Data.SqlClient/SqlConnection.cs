@@ -28,6 +28,11 @@ namespace System.Data.SqlClient
             inner.Open();
         }
 
+        public void Close()
+        {
+            inner.Close();
+        }
+
         public SqlCommand CreateCommand()
         {
             return new SqlCommand(inner.CreateCommand());

@@ -1,17 +1,20 @@
 // Stand-in for System.Data.SqlClient.SqlDataReader (SQL Server): walks the rows that a
 // SQLite query returned; SQLite gives integers as long.
 using System.Collections.Generic;
+using Microsoft.Data.Sqlite;
 
 namespace System.Data.SqlClient
 {
-    public class SqlDataReader
+    public class SqlDataReader : IDisposable
     {
         private readonly List<object[]> rows;
+        private readonly SqliteConnection connection;
         private int current = -1;
 
-        internal SqlDataReader(List<object[]> rows)
+        internal SqlDataReader(List<object[]> rows, SqliteConnection connection)
         {
             this.rows = rows;
+            this.connection = connection;
         }
 
         public bool Read()
@@ -28,6 +31,17 @@ namespace System.Data.SqlClient
         public int GetInt32(int i)
         {
             return checked((int)(long)rows[current][i]);
+        }
+
+        // Closes the connection too when the command ran with CommandBehavior.CloseConnection.
+        public void Close()
+        {
+            connection?.Close();
+        }
+
+        public void Dispose()
+        {
+            Close();
         }
     }
 }
