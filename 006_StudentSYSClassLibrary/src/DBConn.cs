@@ -65,7 +65,14 @@ namespace StudentSYS.ClassLibrary
             SqlCommand cmd = conn.CreateCommand();
             cmd.CommandText = sql;
             da.SelectCommand = cmd;
-            da.Fill(ds);
+            try
+            {
+                da.Fill(ds);
+            }
+            finally
+            {
+                conn.Close();
+            }
 
             return ds;
         }
@@ -82,7 +89,14 @@ namespace StudentSYS.ClassLibrary
             cmd.CommandText = sql;
             cmd.Parameters.AddRange(parameters);
             da.SelectCommand = cmd;
-            da.Fill(ds);
+            try
+            {
+                da.Fill(ds);
+            }
+            finally
+            {
+                conn.Close();
+            }
 
             return ds;
         }
@@ -124,7 +138,15 @@ namespace StudentSYS.ClassLibrary
             cmd.Parameters.AddRange(parameters);
             conn.Open();
 
-            int num = cmd.ExecuteNonQuery();
+            int num;
+            try
+            {
+                num = cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                conn.Close();
+            }
             if (num <= 0)
             {
                 issuccess = false;
