@@ -66,11 +66,14 @@ namespace StudentSYS.ClassLibrary
 
             StuCourse stucourse = new StuCourse();
 
-            if (dr.Read())
+            using (dr)
             {
-                stucourse.Scid = dr.GetInt32(0);
-                stucourse.Score = dr.GetInt32(1);
-                stucourse.Testnum = dr.GetInt32(2);
+                if (dr.Read())
+                {
+                    stucourse.Scid = dr.GetInt32(0);
+                    stucourse.Score = dr.GetInt32(1);
+                    stucourse.Testnum = dr.GetInt32(2);
+                }
             }
             stucourse.Courseid = courseid;
             stucourse.Stuid = stuid;
