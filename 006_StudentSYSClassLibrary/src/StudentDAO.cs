@@ -71,17 +71,18 @@ namespace StudentSYS.ClassLibrary
             DBConn dbconn = new DBConn();
             string sql = "select stuname,stuclass,studept,sex,password from student where stuid=@stuid";
             SqlParameter[] parameters = { DBConn.Param("@stuid", stuid) };
-            SqlDataReader dr = dbconn.SelectReader(sql, parameters);
-
             Student student = new Student();
 
-            if (dr.Read())
+            using (SqlDataReader dr = dbconn.SelectReader(sql, parameters))
             {
-                student.Stuname = dr.GetString(0);
-                student.Stuclass = dr.GetString(1);
-                student.Studept = dr.GetString(2);
-                student.Sex = dr.GetString(3);
-                student.Password = dr.GetString(4);
+                if (dr.Read())
+                {
+                    student.Stuname = dr.GetString(0);
+                    student.Stuclass = dr.GetString(1);
+                    student.Studept = dr.GetString(2);
+                    student.Sex = dr.GetString(3);
+                    student.Password = dr.GetString(4);
+                }
             }
             student.Stuid = stuid;
 
@@ -112,11 +113,13 @@ namespace StudentSYS.ClassLibrary
             };
             DBConn dbconn = new DBConn();
 
-            SqlDataReader dr = dbconn.SelectReader(sql, parameters);
-            if (dr.Read())
-                return true;
-            else
-                return false;
+            using (SqlDataReader dr = dbconn.SelectReader(sql, parameters))
+            {
+                if (dr.Read())
+                    return true;
+                else
+                    return false;
+            }
         }
 
         public string Updatepsd(Student student, string newpsd)
