@@ -71,6 +71,7 @@ namespace StudentSYS.ClassLibrary
                 teacher.Teachername = dr.GetString(0);
                 teacher.Password = dr.GetString(1);
             }
+            dr.Close();
             teacher.Teacherid = teacherid;
 
             return teacher;
@@ -100,11 +101,13 @@ namespace StudentSYS.ClassLibrary
             };
             DBConn dbconn = new DBConn();
 
-            SqlDataReader dr = dbconn.SelectReader(sql, parameters);
-            if (dr.Read())
-                return true;
-            else
-                return false;
+            using (SqlDataReader dr = dbconn.SelectReader(sql, parameters))
+            {
+                if (dr.Read())
+                    return true;
+                else
+                    return false;
+            }
         }
         public string Updatepsd(Teacher teacher,string newpsd)
         {
