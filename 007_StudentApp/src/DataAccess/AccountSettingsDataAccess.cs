@@ -123,6 +123,7 @@ namespace StudentApp.DataAccess
                     var userAlreadyAdded = LocalizationResourceManager.Current["Common_UserAlreadyAdded"];
                     var ok = LocalizationResourceManager.Current["Common_OK"];
                     await Application.Current.MainPage.DisplayAlert(" ", userAlreadyAdded, ok);
+                    return false;
                 }
                 // An empty Password from the API means the typed password is kept in plain form; a
                 // non-empty one is flagged as already hashed.
