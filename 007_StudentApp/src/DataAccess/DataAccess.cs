@@ -65,7 +65,7 @@ namespace StudentApp.DataAccess
                 IRestResponse response = await new RestClient(await Constants.GetBaseUrl(paramsDict[Constants.schoolId], false)).ExecuteTaskAsync(request, cts.Token);
                 LogHelper.LogWebServiceResponse(response, false);
 
-                // Any non-200 status counts as a failed sign-in here, not only 401 or 400.
+                // Any non-200 status is treated as a failure here; only 401 or 400 counts as a failed sign-in.
                 if (response.StatusCode != HttpStatusCode.OK)
                 {
                     if (isFromAddAccount)
@@ -81,7 +81,8 @@ namespace StudentApp.DataAccess
                         // The flag keeps several failing calls in a row from stacking alerts and
                         // pushing several switch-account pages; it is cleared again only by a
                         // later 200 response.
-                        if (!Global.showAuthenticationAlertOnce)
+                        if (!Global.showAuthenticationAlertOnce &&
+                            (response.StatusCode == HttpStatusCode.Unauthorized || response.StatusCode == HttpStatusCode.BadRequest))
                         {
                             Global.showAuthenticationAlertOnce = true;
 
@@ -445,14 +446,13 @@ namespace StudentApp.DataAccess
                 if (paramsDict != null)
                 {
                     JObject json = new JObject();
-                    // The key string is "StudentID, " with the comma and space included; the
-                    // server receives exactly this key.
-                    json.Add("StudentID, ", Global.SelectedUserDetailModel.Id.ToString());
+                    // The key string is "StudentID"; the server receives exactly this key.
+                    json.Add("StudentID", Global.SelectedUserDetailModel.Id.ToString());
 
                     foreach (KeyValuePair<string, string> kvp in paramsDict)
                     {
                         // JObject.Add throws on a repeated key, so a paramsDict entry named
-                        // "StudentID, " sends the whole call to the catch block.
+                        // "StudentID" sends the whole call to the catch block.
                         json.Add(kvp.Key, kvp.Value);
                     }
 
@@ -650,10 +650,9 @@ namespace StudentApp.DataAccess
                 }
 
                 var cts = new CancellationTokenSource();
-                // The base URL always comes from the selected user, even when a schoolId is passed
-                // and used for the SchoolID header.
+                // The base URL comes from schoolId when one is passed, else from the selected user.
                 IRestResponse response = await new RestClient(
-                        await Constants.GetBaseUrl(Global.SelectedUserDetailModel.SchoolId.ToString(), false))
+                        await Constants.GetBaseUrl(schoolId ?? Global.SelectedUserDetailModel.SchoolId.ToString(), false))
                     .ExecuteTaskAsync(request, cts.Token);
                 LogHelper.LogWebServiceResponse(response, false);
 
