@@ -25,14 +25,14 @@ namespace StudentApp.RestControllerTeacher
 
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("Application/json"));
-                // Grade.ToString() uses the current culture, so the decimal separator depends on
-                // the device. For example, 12.5 may be sent as "12,5".
+                // Grade is formatted with the invariant culture, so the decimal separator does not
+                // depend on the device. For example, 12.5 is always sent as "12.5".
                 var response = await client.GetAsync("api/UserApp/PutGetGrades" +
                                                      "?TeacherId=" + TeacherId.ToString() +
                                                      "&StudentId=" + StudentId.ToString() +
                                                      "&CourseId=" + CourseId.ToString() +
                                                      "&Message=" + Uri.EscapeDataString(Message ?? "") +
-                                                     "&Grade=" + Grade.ToString() +
+                                                     "&Grade=" + Grade.ToString(System.Globalization.CultureInfo.InvariantCulture) +
                                                      "&GradeType=" + GradeType.ToString() +
                                                      "&NewDate=" + Uri.EscapeDataString(NewDate ?? "") +
                                                      "&Id=" + Id.ToString() +
