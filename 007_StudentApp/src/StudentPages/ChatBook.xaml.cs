@@ -60,7 +60,9 @@ public partial class ChatBook : ContentPage
                           .ToList();
         MessageSearchItem = GetChatBookresult.ToList();
         // selectedIndex survives reloads, so coming back to the page shows the teacher last
-        // picked. If a reload returns fewer teachers than that index, Items[selectedIndex] throws.
+        // picked. If a reload returns fewer teachers than that index, the first teacher is shown.
+        if (selectedIndex >= TeachersList.Items.Count)
+            selectedIndex = 0;
         TeachersList.Title = TeachersList.Items[selectedIndex];
         // Contains matches substrings, so a teacher whose name is part of another teacher's name
         // also gets that teacher's messages.
