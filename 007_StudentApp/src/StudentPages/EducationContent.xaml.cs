@@ -73,12 +73,19 @@ public partial class EducationContent : ContentPage
 
         EducationSearchItem = educationContents.Where(n => n.CourseName != null).ToList();
 
+        if (CourseNameList.Items.Count == 0)
+        {
+            activityIndicator.IsRunning = false;
+            activityIndicator.IsVisible = false;
+            return;
+        }
+
         // Picker.Items is filled from ItemsSource; setting Title to the first course shows it as
         // the default choice without selecting an index, so SelectedIndexChanged does not fire
         // here.
         CourseNameList.Title = CourseNameList.Items[0];
         var contents = educationContents.Where(n => n.CourseName != null)
-            .Where(x => x.CourseName.Contains(CourseNameList.Items[0])).ToList();
+            .Where(x => x.CourseName == CourseNameList.Items[0]).ToList();
 
         List<educationContent> educationContentList = new List<educationContent>();
         int rowNumber = 1;
@@ -133,7 +140,7 @@ public partial class EducationContent : ContentPage
         {
             // EducationSearchItem holds only items with a course name, so CourseName is not null
             // here.
-            var contents = EducationSearchItem.Where(x => x.CourseName.Contains(CourseNameList.Items[CourseNameList.SelectedIndex])).ToList();
+            var contents = EducationSearchItem.Where(x => x.CourseName == CourseNameList.Items[CourseNameList.SelectedIndex]).ToList();
 
             List<educationContent> educationContentList = new List<educationContent>();
             int rowNumber = 1;
