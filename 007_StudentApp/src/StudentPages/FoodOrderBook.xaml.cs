@@ -37,7 +37,7 @@ public partial class FoodOrderBook : ContentPage
         // The response is a JSON string that itself holds JSON, so it is unwrapped once before the
         // list is parsed.
         var result2 = JsonConvert.DeserializeObject<string>(result);
-        var FoodLists = JsonConvert.DeserializeObject<List<FoodLists>>(result2);
+        var FoodLists = JsonConvert.DeserializeObject<List<FoodLists>>(result2 ?? "[]");
         if (FoodLists.Count == 0)
         {
             activityIndicator.IsRunning = false;
