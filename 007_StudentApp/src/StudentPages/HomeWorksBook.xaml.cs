@@ -43,12 +43,16 @@ public partial class HomeWorksBook : ContentPage
 		// with no course name never appear under any course.
 		CourseNameList.ItemsSource = result.Where(n => n.CourseName != null).GroupBy(n => n.CourseName).Select(n => n.Key).ToList();
 		HomeWorkISearchItem = result;
+		if (CourseNameList.Items.Count == 0)
+		{
+			activityIndicator.IsRunning = false;
+			activityIndicator.IsVisible = false;
+			return;
+		}
 		// Items[0] is the first course; this fills the title only and does not set SelectedIndex,
 		// so the change handler does not run here.
 		CourseNameList.Title = CourseNameList.Items[0];
-		// Matching uses Contains, not equality, so a course whose name holds another course's name
-		// also lists that course's entries.
-		var ItemFilter = result.Where(x => x.CourseName != null && x.CourseName.Contains(CourseNameList.Items[0])).ToList();
+		var ItemFilter = result.Where(x => x.CourseName == CourseNameList.Items[0]).ToList();
 		List<DTO::homeWorksBook> con = new List<DTO::homeWorksBook>();
 		Int32 counter = 1;
 		foreach (var item in ItemFilter)
@@ -119,7 +123,7 @@ public partial class HomeWorksBook : ContentPage
 
 		if (CourseNameList.SelectedIndex != -1)
 		{
-			var ItemFilter = HomeWorkISearchItem.Where(x => x.CourseName != null && x.CourseName.Contains(CourseNameList.Items[CourseNameList.SelectedIndex])).ToList();
+			var ItemFilter = HomeWorkISearchItem.Where(x => x.CourseName == CourseNameList.Items[CourseNameList.SelectedIndex]).ToList();
 			List<DTO::homeWorksBook> con = new List<DTO::homeWorksBook>();
 			Int32 counter = 1;
 			foreach (var item in ItemFilter)
