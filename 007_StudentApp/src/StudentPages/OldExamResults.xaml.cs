@@ -150,6 +150,7 @@ public partial class OldExamResults : ContentPage
 		for (int i = 1; i <= App.ExamCount; i++)
 		{
 			ExamReplySheet reply = examReplySheet.FirstOrDefault(n => n.QuestionNo == i);
+			if (reply == null) { items.Add(new ExamReplySheet() { QuestionNo = i }); continue; }
 			items.Add(new ExamReplySheet()
 			{
 				QuestionNo = i,
