@@ -134,6 +134,8 @@ public partial class ReplyStudentToHomeWork : ContentPage
     {
         ReplyStudentToHomeWorkController ReplyStudentToHomeWorkController = new ReplyStudentToHomeWorkController();
         var resultGetAll = JsonConvert.DeserializeObject<string>(await ReplyStudentToHomeWorkController.GetAll(Convert.ToInt64(App.StudentId), App.HomeWorkId, txtTitle.Text, txtBody.Text, fileName, 4)); //Create
+        fileName = null;
+        lblAttache.Text = null;
         await Navigation.PushModalAsync(new NewDisplayAlert("پاسخ جدید !", resultGetAll, "OK"));
         getReplyStudentToHomeWork();
         txtTitle.IsVisible = false;
@@ -162,7 +164,7 @@ public partial class ReplyStudentToHomeWork : ContentPage
         {
             try
             {
-                var uploadFile = await FilePicker.PickAsync();
+                var uploadFile = await MainThread.InvokeOnMainThreadAsync(() => FilePicker.PickAsync());
                 if (uploadFile != null)
                 {
                     var uploadURL = new Uri(App.UpLoadUrl + "Homework/" + uploadFile.FileName);
@@ -184,13 +186,15 @@ public partial class ReplyStudentToHomeWork : ContentPage
                     {
                         using (Stream requestStream = reqFTP.GetRequestStream())
                         {
-                            Slider1.Maximum = (int)sourceStream.Length;
+                            var length = (int)sourceStream.Length;
+                            await MainThread.InvokeOnMainThreadAsync(() => { Slider1.Maximum = length; });
                             byte[] buffer = new byte[10240];
                             int read;
                             while ((read = await sourceStream.ReadAsync(buffer, 0, buffer.Length)) > 0)
                             {
                                 await requestStream.WriteAsync(buffer, 0, read);
-                                Slider1.Value = (int)sourceStream.Position;
+                                var position = (int)sourceStream.Position;
+                                MainThread.BeginInvokeOnMainThread(() => { Slider1.Value = position; });
                             }
                             uploadFalg = 1;
                             fileName = uploadFile.FileName;
@@ -200,7 +204,7 @@ public partial class ReplyStudentToHomeWork : ContentPage
             }
             catch (Exception ex)
             {
-                await Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK"));
+                await MainThread.InvokeOnMainThreadAsync(() => Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK")));
             }
         }));
 
