@@ -79,7 +79,7 @@ public partial class StudentMainMenu : ContentPage
 
         NewActionController newActionController = new NewActionController();
         string dataNewAction = JsonConvert.DeserializeObject<string>(await newActionController.GetAll(Convert.ToInt64(App.StudentId)));
-        List<NewActionDto> resultsNewAction = JsonConvert.DeserializeObject<List<NewActionDto>>(dataNewAction);
+        List<NewActionDto> resultsNewAction = dataNewAction == null ? new List<NewActionDto>() : JsonConvert.DeserializeObject<List<NewActionDto>>(dataNewAction);
         if (resultsNewAction.Count > 0)
         {
             List<NewActionDto> myNewActions = new List<NewActionDto>();
@@ -127,7 +127,7 @@ public partial class StudentMainMenu : ContentPage
         await Navigation.PushAsync(new GradesBook(), false);
         // The push is awaited first, so the tile is greyed for 2000 ms only after navigation has
         // started. The tile then returns to white at full opacity.
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border00.BackgroundColor = Colors.LightGrey;
             Border00.Opacity = 0.8;
@@ -141,7 +141,7 @@ public partial class StudentMainMenu : ContentPage
     private async void MenuImage01_Clicked(object sender, EventArgs e)
     {
         await Navigation.PushAsync(new AbsentsBook(), false);
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border01.BackgroundColor = Colors.LightGrey;
             Border01.Opacity = 0.8;
@@ -155,7 +155,7 @@ public partial class StudentMainMenu : ContentPage
     private async void MenuImage02_Clicked(object sender, EventArgs e)
     {
         await Navigation.PushAsync(new HomeWorksBook(), false);
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border02.BackgroundColor = Colors.LightGrey;
             Border02.Opacity = 0.8;
@@ -168,7 +168,7 @@ public partial class StudentMainMenu : ContentPage
     private async void MenuImage03_Clicked(object sender, EventArgs e)
     {
         await Navigation.PushAsync(new PointsBook(), false);
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border03.BackgroundColor = Colors.LightGrey;
             Border03.Opacity = 0.8;
@@ -181,7 +181,7 @@ public partial class StudentMainMenu : ContentPage
     private async void MenuImage10_Clicked(object sender, EventArgs e)
     {
         await Navigation.PushAsync(new ActivityBook(), false);
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border10.BackgroundColor = Colors.LightGrey;
             Border10.Opacity = 0.8;
@@ -194,7 +194,7 @@ public partial class StudentMainMenu : ContentPage
     private async void MenuImage11_Clicked(object sender, EventArgs e)
     {
         await Navigation.PushAsync(new ExamDateBook(), false);
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border11.BackgroundColor = Colors.LightGrey;
             Border11.Opacity = 0.8;
@@ -206,7 +206,7 @@ public partial class StudentMainMenu : ContentPage
     private async void MenuImage12_Clicked(object sender, EventArgs e)
     {
         await Navigation.PushAsync(new EducationContent(), false);
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border12.BackgroundColor = Colors.LightGrey;
             Border12.Opacity = 0.8;
@@ -218,7 +218,7 @@ public partial class StudentMainMenu : ContentPage
     private async void MenuImage13_Clicked(object sender, EventArgs e)
     {
         await Navigation.PushAsync(new EnterClass(), false);
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border13.BackgroundColor = Colors.LightGrey;
             Border13.Opacity = 0.8;
@@ -230,7 +230,7 @@ public partial class StudentMainMenu : ContentPage
     private async void MenuImage20_Clicked(object sender, EventArgs e)
     {
         await Navigation.PushAsync(new TaxiServiceDriverPosition(), false);
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border20.BackgroundColor = Colors.LightGrey;
             Border20.Opacity = 0.8;
@@ -243,7 +243,7 @@ public partial class StudentMainMenu : ContentPage
     {
         await Navigation.PushAsync(new ChatBook(), false);
 
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border21.BackgroundColor = Colors.LightGrey;
             Border21.Opacity = 0.8;
@@ -256,7 +256,7 @@ public partial class StudentMainMenu : ContentPage
     {
         await Navigation.PushAsync(new Payments(), false);
 
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border22.BackgroundColor = Colors.LightGrey;
             Border22.Opacity = 0.8;
@@ -269,7 +269,7 @@ public partial class StudentMainMenu : ContentPage
     {
         await Navigation.PushAsync(new ExamSheetBook(), false);
 
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border23.BackgroundColor = Colors.LightGrey;
             Border23.Opacity = 0.8;
@@ -305,7 +305,7 @@ public partial class StudentMainMenu : ContentPage
             await Navigation.PushModalAsync(new NewDisplayAlert("انتخابات !", "در حال حاضر انتخاباتی وجود ندارد.", "OK"));
         }
 
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border30.BackgroundColor = Colors.LightGrey;
             Border30.Opacity = 0.8;
@@ -340,7 +340,7 @@ public partial class StudentMainMenu : ContentPage
             await Navigation.PushModalAsync(new NewDisplayAlert("نظرسنجی !", "در حال حاضر نظرسنجی فعال نمی باشد.", "OK"));
         }
 
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border31.BackgroundColor = Colors.LightGrey;
             Border31.Opacity = 0.8;
@@ -354,7 +354,7 @@ public partial class StudentMainMenu : ContentPage
     {
         await Navigation.PushAsync(new ConsultationBook(), false);
 
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border32.BackgroundColor = Colors.LightGrey;
             Border32.Opacity = 0.8;
@@ -368,7 +368,7 @@ public partial class StudentMainMenu : ContentPage
     {
         await Navigation.PushAsync(new AssistantBook(), false);
 
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border33.BackgroundColor = Colors.LightGrey;
             Border33.Opacity = 0.8;
@@ -384,7 +384,7 @@ public partial class StudentMainMenu : ContentPage
         App.OrderId = 0;
         await Navigation.PushAsync(new FoodOrderBook(), false);
 
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border40.BackgroundColor = Colors.LightGrey;
             Border40.Opacity = 0.8;
@@ -398,7 +398,7 @@ public partial class StudentMainMenu : ContentPage
     {
         await Navigation.PushAsync(new PersonalNoteBook(), false);
 
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border41.BackgroundColor = Colors.LightGrey;
             Border41.Opacity = 0.8;
@@ -412,7 +412,7 @@ public partial class StudentMainMenu : ContentPage
     {
         await Navigation.PushAsync(new NewPassword(), false);
 
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border42.BackgroundColor = Colors.LightGrey;
             Border42.Opacity = 0.8;
@@ -432,7 +432,7 @@ public partial class StudentMainMenu : ContentPage
         await Navigation.PushModalAsync(MyModalPage);
 
 
-        await Task.Run(async () =>
+        await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             Border43.BackgroundColor = Colors.LightGrey;
             Border43.Opacity = 0.8;
