@@ -46,18 +46,17 @@ public partial class TaxiServiceDriverPosition : ContentPage
             return;
         }
 
-        taxiServiceDriverPosition TaxiServiceDriverPositionItem = JsonConvert.DeserializeObject<taxiServiceDriverPosition>(TaxiServiceDriverPositionJson);
-        DriverName.Text = TaxiServiceDriverPositionItem.DriverName;
-        DriverMobile.Text = TaxiServiceDriverPositionItem.DriverMobile;
-        RegistrationDate.Text = TaxiServiceDriverPositionItem.RegistrationDate;
+        taxiServiceDriverPosition TaxiServiceDriverPositionItem = string.IsNullOrEmpty(TaxiServiceDriverPositionJson) ? null : JsonConvert.DeserializeObject<taxiServiceDriverPosition>(TaxiServiceDriverPositionJson);
 
-        // The spinner stops only when parsing produced an item; the fields above are set before
-        // this check, so a null item throws there first.
+        // The fields are filled only when parsing produced an item; the spinner stops either way.
         if (TaxiServiceDriverPositionItem != null)
         {
-            activityIndicator.IsRunning = false;
-            activityIndicator.IsVisible = false;
+            DriverName.Text = TaxiServiceDriverPositionItem.DriverName;
+            DriverMobile.Text = TaxiServiceDriverPositionItem.DriverMobile;
+            RegistrationDate.Text = TaxiServiceDriverPositionItem.RegistrationDate;
         }
+        activityIndicator.IsRunning = false;
+        activityIndicator.IsVisible = false;
     }
 
     private async void GetPosition_Clicked(object sender, EventArgs e)
