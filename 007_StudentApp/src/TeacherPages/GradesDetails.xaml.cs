@@ -176,6 +176,13 @@ public partial class GradesDetails : ContentPage
                             // it accepts depends on device settings; a bad value lands in the
                             // catch.
                             mygrade = Convert.ToDecimal(MyNewDisplayAlertReturnTextBody);
+                            if (mygrade == 0)
+                            {
+                                await Task.Delay(1000);
+                                await Navigation.PushModalAsync(new NewDisplayAlert("تغییر !", "نمره را بصورت عدد صحیح یا اعشاری و بصورت درست وارد کنید.", "OK", null, null));
+                                await Task.Delay(1000);
+                                return;
+                            }
 
                             PutGetGradesController RestPost = new PutGetGradesController();
                             // A nonzero grade together with GradeId makes this call an update.
