@@ -49,10 +49,12 @@ public partial class GradesProgress : ContentPage
             return;
         }
         List<GetStudentGradesDto> grades = JsonConvert.DeserializeObject<List<GetStudentGradesDto>>(result);
-        // An empty list leaves the previous ranking and charts on screen, because nothing is
+        // An empty list clears the previous ranking and charts here, because nothing else is
         // cleared before this point.
         if (grades.Count == 0)
         {
+            StudentsListScore.ItemsSource = null;
+            StackLayoutChart.Children.Clear();
             activityIndicator.IsRunning = false;
             activityIndicator.IsVisible = false;
             return;
