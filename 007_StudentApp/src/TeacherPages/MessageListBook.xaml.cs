@@ -138,6 +138,10 @@ public partial class MessageListBook : ContentPage
 
                 var GetAllMethod = new StudentApp.RestControllerTeacher.PutGetMessagesController();
                 var dt = await GetAllMethod.GetAll(App.TeacherId, 0, null, null, ChatBookID, App.TeacherClassId);
+                if (dt == null)
+                {
+                    return;
+                }
                 var data = JsonConvert.DeserializeObject<string>(dt);
                 await Task.Delay(1000);
                 await Navigation.PushModalAsync(new NewDisplayAlert("حذف !", data, "OK"));
@@ -182,7 +186,7 @@ public partial class MessageListBook : ContentPage
             try
             {
                 // Get the file from the device
-                var uploadFile = await FilePicker.PickAsync();
+                var uploadFile = await MainThread.InvokeOnMainThreadAsync(() => FilePicker.PickAsync());
                 if (uploadFile == null)
                 {
                     return;
@@ -206,14 +210,16 @@ public partial class MessageListBook : ContentPage
                 using (var requestStream = request.GetRequestStream())
                 {
 
-                    Slider1.Maximum = Convert.ToInt32(fileStream.Length);
+                    var max = Convert.ToInt32(fileStream.Length);
+                    MainThread.BeginInvokeOnMainThread(() => Slider1.Maximum = max);
                     var buffer = new byte[10240];
                     int read;
 
                     while ((read = fileStream.Read(buffer, 0, buffer.Length)) > 0)
                     {
                         requestStream.Write(buffer, 0, read);
-                        Slider1.Value = Convert.ToInt32(fileStream.Position);
+                        var pos = Convert.ToInt32(fileStream.Position);
+                        MainThread.BeginInvokeOnMainThread(() => Slider1.Value = pos);
                     }
                     uploadFalg = 1;
                     fileName = uploadFile.FileName;
@@ -222,7 +228,7 @@ public partial class MessageListBook : ContentPage
             }
             catch (Exception ex)
             {
-                await Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK"));
+                await MainThread.InvokeOnMainThreadAsync(() => Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK")));
             }
         });
 
