@@ -190,7 +190,7 @@ public partial class OfficeShare : Microsoft.Maui.Controls.ContentPage
         {
             try
             {
-                FileResult uploadFile = await FilePicker.PickAsync();
+                FileResult uploadFile = await MainThread.InvokeOnMainThreadAsync(() => FilePicker.PickAsync());
                 if (uploadFile == null)
                 {
                     return;
@@ -215,13 +215,15 @@ public partial class OfficeShare : Microsoft.Maui.Controls.ContentPage
 
                 using Stream fileStream = File.OpenRead(uploadFile.FullPath);
                 using Stream ftpStream = request.GetRequestStream();
-                Slider1.Maximum = (int)fileStream.Length;
+                int maximum = (int)fileStream.Length;
+                MainThread.BeginInvokeOnMainThread(() => Slider1.Maximum = maximum);
                 byte[] buffer = new byte[10240];
                 int read;
                 while ((read = fileStream.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     ftpStream.Write(buffer, 0, read);
-                    Slider1.Value = (int)fileStream.Position;
+                    int position = (int)fileStream.Position;
+                    MainThread.BeginInvokeOnMainThread(() => Slider1.Value = position);
                 }
                 uploadFalg = 1;
                 fileName = uploadFile.FileName;
@@ -229,7 +231,7 @@ public partial class OfficeShare : Microsoft.Maui.Controls.ContentPage
             }
             catch (Exception)
             {
-                await Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK", null, null));
+                await MainThread.InvokeOnMainThreadAsync(() => Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK", null, null)));
             }
         });
         if (uploadFalg == 1)
