@@ -52,13 +52,13 @@ public partial class SetExamKey : ContentPage
 
 		int i = 1;
 
-		// Rows are numbered by their position after sorting by QuestionNo, not by QuestionNo
-		// itself, so a gap in saved questions shifts later row numbers.
+		// Rows are numbered by QuestionNo itself, so a gap in saved questions is filled by a
+		// blank row below.
 		foreach (var setexamkeys in setexamkeysListFirst.OrderBy(n => n.QuestionNo))
 		{
 			// A key of 0 maps to an empty SetChecked, so no radio button in the row starts
 			// selected.
-			setexamkeysList.Add(new GetExamKeyDto { Id = setexamkeys.Id,RowNumber = (i++).ToString() + ".", ExamId = setexamkeys.ExamId, QuestionNo = setexamkeys.QuestionNo, SetChecked = setexamkeys.EExamKey != 0 ? setexamkeys.EExamKey.ToString() : ""});
+			setexamkeysList.Add(new GetExamKeyDto { Id = setexamkeys.Id,RowNumber = setexamkeys.QuestionNo.ToString() + ".", ExamId = setexamkeys.ExamId, QuestionNo = setexamkeys.QuestionNo, SetChecked = setexamkeys.EExamKey != 0 ? setexamkeys.EExamKey.ToString() : ""});
 			
 		}
 
@@ -66,12 +66,13 @@ public partial class SetExamKey : ContentPage
 		// keys or more, no rows are added.
 		for (int j = 0; j < (App.ExamCount - setexamkeysListFirst.Count); j++)
 		{
+			while (setexamkeysListFirst.Any(k => k.QuestionNo == i)) i++;
 			setexamkeysList.Add(new GetExamKeyDto { RowNumber = (i++).ToString() + "." });
 		}
 
 
 
-		ExamKeyListView.ItemsSource = setexamkeysList.ToList();
+		ExamKeyListView.ItemsSource = setexamkeysList.OrderBy(n => Convert.ToInt32(n.RowNumber.Replace(".", ""))).ToList();
 		if (setexamkeysList != null)
 		{
 			activityIndicator.IsRunning = false;
@@ -92,9 +93,6 @@ public partial class SetExamKey : ContentPage
 				PutGetExamKeyController controller = new PutGetExamKeyController();
 				await controller.GetAll(App.TeacherId, 1, App.ExamId, qNo, App.TeacherClassId, 0);
 			}
-			// Clearing BindingContext after the first checked event stops later events on this
-			// button from saving again, as the null check above skips the call.
-			radioButton.BindingContext = null;
 		}
 	}
 	private async void RadioButton2_CheckedChanged(object sender, CheckedChangedEventArgs e)
@@ -108,7 +106,6 @@ public partial class SetExamKey : ContentPage
 				PutGetExamKeyController controller = new PutGetExamKeyController();
 				await controller.GetAll(App.TeacherId, 2, App.ExamId, qNo, App.TeacherClassId, 0);
 			}
-			radioButton.BindingContext = null;
 		}
 	}
 	private async void RadioButton3_CheckedChanged(object sender, CheckedChangedEventArgs e)
@@ -122,7 +119,6 @@ public partial class SetExamKey : ContentPage
 				PutGetExamKeyController controller = new PutGetExamKeyController();
 				await controller.GetAll(App.TeacherId, 3, App.ExamId, qNo, App.TeacherClassId, 0);
 			}
-			radioButton.BindingContext = null;
 		}
 	}
 	private async void RadioButton4_CheckedChanged(object sender, CheckedChangedEventArgs e)
@@ -136,7 +132,6 @@ public partial class SetExamKey : ContentPage
 				PutGetExamKeyController controller = new PutGetExamKeyController();
 				await controller.GetAll(App.TeacherId, 4, App.ExamId, qNo, App.TeacherClassId, 0);
 			}
-			radioButton.BindingContext = null;
 		}
 	}
 	private async void BtnKeyTest_Clicked(object sender, EventArgs e)
