@@ -165,7 +165,7 @@ public partial class TeacherActivityBook : ContentPage
 		{
 			try
 			{
-				var uploadFile = await FilePicker.PickAsync();
+				var uploadFile = await MainThread.InvokeOnMainThreadAsync(() => FilePicker.PickAsync());
 
 				if (uploadFile == null)
 					return;
@@ -188,14 +188,16 @@ public partial class TeacherActivityBook : ContentPage
 				{
 					using (var stream = request.GetRequestStream())
 					{
-						Slider1.Maximum = (int)fs.Length;
+						var length = (int)fs.Length;
+						MainThread.BeginInvokeOnMainThread(() => Slider1.Maximum = length);
 
                         var buffer = new byte[10 * 1024];
 						int bytesRead;
 						while ((bytesRead = fs.Read(buffer, 0, buffer.Length)) > 0)
 						{
 							stream.Write(buffer, 0, bytesRead);
-							Slider1.Value = (int)fs.Position;
+							var position = (int)fs.Position;
+							MainThread.BeginInvokeOnMainThread(() => Slider1.Value = position);
 
 						}
 						uploadFalg = 1;
@@ -206,7 +208,7 @@ public partial class TeacherActivityBook : ContentPage
 
 			catch (Exception)
 			{
-				await Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK"));
+				await MainThread.InvokeOnMainThreadAsync(() => Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK")));
 			}
 
 
