@@ -126,7 +126,7 @@ public partial class TeacherEducationBook : ContentPage
         {
             try
             {
-                var uploadFile = await FilePicker.PickAsync();
+                var uploadFile = await MainThread.InvokeOnMainThreadAsync(() => FilePicker.PickAsync());
                 if (uploadFile == null)
                     return;
 
@@ -150,7 +150,8 @@ public partial class TeacherEducationBook : ContentPage
                     using (Stream destination = ftpRequest.GetRequestStream())
                     {
 
-                        Slider1.Maximum = (int)source.Length;
+                        int maximum = (int)source.Length;
+                        MainThread.BeginInvokeOnMainThread(() => Slider1.Maximum = maximum);
 
                         byte[] buffer = new byte[10240];
                         int bytesRead;
@@ -159,7 +160,8 @@ public partial class TeacherEducationBook : ContentPage
                         {
 
                             destination.Write(buffer, 0, bytesRead);
-                            Slider1.Value = (int)source.Position;
+                            int position = (int)source.Position;
+                            MainThread.BeginInvokeOnMainThread(() => Slider1.Value = position);
 
 
                         }
@@ -174,7 +176,7 @@ public partial class TeacherEducationBook : ContentPage
             catch (Exception)
             {
 
-                await Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK"));
+                await MainThread.InvokeOnMainThreadAsync(() => Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK")));
             }
 
         });
