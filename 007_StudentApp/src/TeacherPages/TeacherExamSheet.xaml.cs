@@ -30,7 +30,7 @@ public partial class TeacherExamSheet : ContentPage
         {
             try
             {
-                var uploadFile = await FilePicker.PickAsync();
+                var uploadFile = await MainThread.InvokeOnMainThreadAsync(() => FilePicker.PickAsync());
                 if (uploadFile == null)
                 {
                     return;
@@ -48,13 +48,15 @@ public partial class TeacherExamSheet : ContentPage
                 {
                     using (var requestStream = Request.GetRequestStream())
                     {
-                        Slider1.Maximum = (int)fs.Length;
+                        var length = (int)fs.Length;
+                        MainThread.BeginInvokeOnMainThread(() => Slider1.Maximum = length);
                         byte[] buffer = new byte[10 * 1024];
                         int read;
                         while ((read = fs.Read(buffer, 0, buffer.Length)) > 0)
                         {
                             requestStream.Write(buffer, 0, read);
-                            Slider1.Value = (int)fs.Position;
+                            var position = (int)fs.Position;
+                            MainThread.BeginInvokeOnMainThread(() => Slider1.Value = position);
                         }
                         uploadFalg = 1;
                         fileName = uploadFile.FileName;
@@ -64,7 +66,7 @@ public partial class TeacherExamSheet : ContentPage
             }
             catch (Exception)
             {
-                await Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK"));
+                await MainThread.InvokeOnMainThreadAsync(() => Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK")));
             }
         });
         if (uploadFalg == 1)
@@ -82,7 +84,12 @@ public partial class TeacherExamSheet : ContentPage
     private async void SaveHomeWork_Clicked(object sender, EventArgs e)
     {
         StudentApp.RestControllerTeacher.PutGetExamController Controller = new StudentApp.RestControllerTeacher.PutGetExamController();
-        var Result = await Controller.GetAll(App.TeacherId, Title.Text, fileName, AlterDate.PersianDate, StartTime.Time.ToString().Substring(0,5), EndTime.Time.ToString().Substring(0,5), Convert.ToInt32(QuestionCount.Text), IsNegativePoint.IsChecked, IsAddToGrade.IsChecked, Convert.ToInt32(ExamDuration.Text),ExamLevel.IsChecked,0,App.TeacherClassId);
+        if (!int.TryParse(QuestionCount.Text, out int questionCount) || !int.TryParse(ExamDuration.Text, out int examDuration))
+        {
+            await Navigation.PushModalAsync(new NewDisplayAlert("توجه !", "تعداد سوالات و مدت آزمون را به صورت عدد وارد کنید.", "OK"));
+            return;
+        }
+        var Result = await Controller.GetAll(App.TeacherId, Title.Text, fileName, AlterDate.PersianDate, StartTime.Time.ToString().Substring(0,5), EndTime.Time.ToString().Substring(0,5), questionCount, IsNegativePoint.IsChecked, IsAddToGrade.IsChecked, examDuration,ExamLevel.IsChecked,0,App.TeacherClassId);
         var resultFinal = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Result);
         await Navigation.PushModalAsync(new NewDisplayAlert("ثبت آزمون جدید !", resultFinal, "OK"));
     }
