@@ -69,12 +69,15 @@ public partial class TeacherGradesBook : ContentPage
         {
             tarikh = AlterDate.PersianDate;
         }
-        // An empty or null box sends nothing. Any other text goes through Convert.ToDecimal with
-        // the current culture and must parse as a number.
+        // An empty or null box sends nothing. Any other text is parsed as a decimal with the
+        // current culture, and text that does not parse sends nothing.
         if (GradeA.Text != null && GradeA.Text.Length > 0)
         {
 
-            Decimal Grade = Convert.ToDecimal(GradeA.Text);
+            if (!Decimal.TryParse(GradeA.Text, out Decimal Grade))
+            {
+                return;
+            }
 
             PutGetGradesController getGetGradesController = new PutGetGradesController();
             // This is the whole-class call. The student id is 0 and App.TeacherClassId identifies
@@ -105,7 +108,10 @@ public partial class TeacherGradesBook : ContentPage
         var previewssender = (StudentApp.TeacherPages.TeacherGradesBook.StudentClassDto)currentbtnsave.CommandParameter;
         if (previewssender.Grade != null && previewssender.Grade.Length > 0)
         {
-            Decimal GradeA = Convert.ToDecimal(previewssender.Grade);
+            if (!Decimal.TryParse(previewssender.Grade, out Decimal GradeA))
+            {
+                return;
+            }
 
             PutGetGradesController getGetGradesController = new PutGetGradesController();
             // This is the single-student call. It passes the row's Id and 0 in the position where
