@@ -161,7 +161,7 @@ public partial class TeacherHomeWorksBook : ContentPage
         {
             try
             {
-                var uploadFile = await FilePicker.PickAsync();
+                var uploadFile = await MainThread.InvokeOnMainThreadAsync(() => FilePicker.PickAsync());
                 if (uploadFile == null) return;
 
                 MultipartFormDataContent form = new MultipartFormDataContent();
@@ -182,13 +182,15 @@ public partial class TeacherHomeWorksBook : ContentPage
                 {
                     using (var requestStream = request.GetRequestStream())
                     {
-                        Slider1.Maximum = (int)fs.Length;
+                        var max = (int)fs.Length;
+                        MainThread.BeginInvokeOnMainThread(() => Slider1.Maximum = max);
                         byte[] buffer = new byte[10 * 1024];
                         int bytesRead = 0;
                         while ((bytesRead = fs.Read(buffer, 0, buffer.Length)) > 0)
                         {
                             requestStream.Write(buffer, 0, bytesRead);
-                            Slider1.Value = (int)fs.Position;
+                            var pos = (int)fs.Position;
+                            MainThread.BeginInvokeOnMainThread(() => Slider1.Value = pos);
                         }
                         uploadFalg = 1;
                         fileName = uploadFile.FileName;
@@ -199,7 +201,7 @@ public partial class TeacherHomeWorksBook : ContentPage
             }
             catch (Exception ex)
             {
-                await this.Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK", null, null));
+                await MainThread.InvokeOnMainThreadAsync(() => this.Navigation.PushModalAsync(new NewDisplayAlert("فایل پیوست !", "مشکلی در بارگذاری فایل به وجود آمد، لطفا دوباره تلاش کنید.", "OK", null, null)));
             }
 
         });
