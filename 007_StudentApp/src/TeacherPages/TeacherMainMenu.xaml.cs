@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
+using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Storage;
@@ -33,35 +34,41 @@ public partial class TeacherMainMenu : ContentPage
 
     public async void getNewAction()
     {
-        NewActionController controller = new NewActionController();
-        // The server body is a JSON string literal that itself holds the JSON array, so it is
-        // parsed twice: once to unwrap the string, then into the list.
-        List<NewActionDto> actions = JsonConvert.DeserializeObject<List<NewActionDto>>(JsonConvert.DeserializeObject<string>(await controller.GetAll(App.TeacherId)));
-
-        // A null result from the inner parse (body "null") reaches this Count and throws; an empty
-        // array shows no alert.
-        if (actions.Count > 0)
+        try
         {
-            List<NewActionDto> noDupplicate = new List<NewActionDto>();
+            NewActionController controller = new NewActionController();
+            // The server body is a JSON string literal that itself holds the JSON array, so it is
+            // parsed twice: once to unwrap the string, then into the list.
+            List<NewActionDto> actions = JsonConvert.DeserializeObject<List<NewActionDto>>(JsonConvert.DeserializeObject<string>(await controller.GetAll(App.TeacherId)));
 
-            int counter = 1;
-            foreach (NewActionDto item in actions)
+            // A null result from the inner parse (body "null") reaches this Count and throws into the
+            // catch below; an empty array shows no alert.
+            if (actions.Count > 0)
             {
-                noDupplicate.Add(new NewActionDto
+                List<NewActionDto> noDupplicate = new List<NewActionDto>();
+
+                int counter = 1;
+                foreach (NewActionDto item in actions)
                 {
-                    RowNumber = (counter++).ToString() + ". ",
-                    Id = item.Id,
-                    Title = item.Title,
-                    CreatorName = item.CreatorName,
-                    Date = item.Date
-                });
+                    noDupplicate.Add(new NewActionDto
+                    {
+                        RowNumber = (counter++).ToString() + ". ",
+                        Id = item.Id,
+                        Title = item.Title,
+                        CreatorName = item.CreatorName,
+                        Date = item.Date
+                    });
+                }
+                string title = null;
+                foreach (NewActionDto item in noDupplicate)
+                {
+                    title = title + item.RowNumber + item.Title + "\nثبت توسط: " + item.CreatorName + "\n" + item.Date + "\n\n";
+                }
+                await Navigation.PushModalAsync(new NewDisplayAlert("( " + noDupplicate.Count.ToString() + " ) پیام جدید دارید !", title, "OK", null));
             }
-            string title = null;
-            foreach (NewActionDto item in noDupplicate)
-            {
-                title = title + item.RowNumber + item.Title + "\nثبت توسط: " + item.CreatorName + "\n" + item.Date + "\n\n";
-            }
-            await Navigation.PushModalAsync(new NewDisplayAlert("( " + noDupplicate.Count.ToString() + " ) پیام جدید دارید !", title, "OK", null));
+        }
+        catch (Exception)
+        {
         }
     }
 
@@ -195,9 +202,9 @@ public partial class TeacherMainMenu : ContentPage
 		// The page is pushed first, so the tile highlight runs while the new page is on top; the
 		// highlight is cosmetic feedback lasting 2000 ms.
 		await Navigation.PushAsync(new TeacherGradesBook(), false);
-		// The tile is highlighted and restored from a Task.Run delegate, so these property sets
-		// run off the UI thread; the same pattern repeats in every tile handler below.
-		await Task.Run(new Func<Task>(async delegate
+		// The tile is highlighted and restored from a delegate run on the main thread; the same
+		// pattern repeats in every tile handler below.
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border00.BackgroundColor = Colors.LightGrey;
 			Border00.Opacity = 0.8;
@@ -210,7 +217,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage01_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new TeacherPointsBook(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border01.BackgroundColor = Colors.LightGrey;
 			Border01.Opacity = 0.8;
@@ -223,7 +230,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage02_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new TeacherAbsentsBook(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border02.BackgroundColor = Colors.LightGrey;
 			Border02.Opacity = 0.8;
@@ -236,7 +243,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage03_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new TeacherHomeWorksBook(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border03.BackgroundColor = Colors.LightGrey;
 			Border03.Opacity = 0.8;
@@ -249,7 +256,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage10_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new TeacherActivityBook(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border10.BackgroundColor = Colors.LightGrey;
 			Border10.Opacity = 0.8;
@@ -262,7 +269,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage11_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new TeacherExamDateBook(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border11.BackgroundColor = Colors.LightGrey;
 			Border11.Opacity = 0.8;
@@ -275,7 +282,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage12_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new TeacherEducationBook(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border12.BackgroundColor = Colors.LightGrey;
 			Border12.Opacity = 0.8;
@@ -288,7 +295,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage13_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new TeacherEnterClass(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border13.BackgroundColor = Colors.LightGrey;
 			Border13.Opacity = 0.8;
@@ -301,7 +308,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage20_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new TeacherMessagesBook(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border20.BackgroundColor = Colors.LightGrey;
 			Border20.Opacity = 0.8;
@@ -314,7 +321,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage21_Clicked(object sender, EventArgs e)
 	{
         await Navigation.PushAsync(new TeacherExamSheet(), false);
-        await Task.Run(new Func<Task>(async delegate
+        await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border21.BackgroundColor = Colors.LightGrey;
 			Border21.Opacity = 0.8;
@@ -327,7 +334,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage22_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new TeacherReportsBook(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border22.BackgroundColor = Colors.LightGrey;
 			Border22.Opacity = 0.8;
@@ -340,7 +347,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage23_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new PersonalNoteBook(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border23.BackgroundColor = Colors.LightGrey;
 			Border23.Opacity = 0.8;
@@ -353,7 +360,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage30_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new NewPassword(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border30.BackgroundColor = Colors.LightGrey;
 			Border30.Opacity = 0.8;
@@ -366,7 +373,7 @@ public partial class TeacherMainMenu : ContentPage
 	private async void MenuImage31_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new Teachers(), false);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border31.BackgroundColor = Colors.LightGrey;
 			Border31.Opacity = 0.8;
@@ -383,7 +390,7 @@ public partial class TeacherMainMenu : ContentPage
 		Application.Current.ModalPopping += HandleModalPopping;
 		MyModalPage = new NewDisplayAlert("خروج !", "آیا می خواهید از برنامه خارج شوید؟ ", "بله", "لغو");
 		await Navigation.PushModalAsync(MyModalPage);
-		await Task.Run(new Func<Task>(async delegate
+		await MainThread.InvokeOnMainThreadAsync(new Func<Task>(async delegate
 		{
 			Border32.BackgroundColor = Colors.LightGrey;
 			Border32.Opacity = 0.8;
