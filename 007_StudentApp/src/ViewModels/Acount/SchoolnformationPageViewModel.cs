@@ -360,7 +360,7 @@ namespace StudentApp.ViewModels.Acount
         {
             try
             {
-                if (CurrentUserSchoolDetailModel != null)
+                if (CurrentUserSchoolDetailModel == null)
                 {
                     await Global.GetSchoolDetails(SchoolId);
                 }
