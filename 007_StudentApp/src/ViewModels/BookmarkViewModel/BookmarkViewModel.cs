@@ -155,9 +155,8 @@ namespace StudentApp.ViewModels.BookmarkViewModel
                 SchoolBtnTextColor = Color.Gray;
                 PersonnalBtnColor = Color.FromHex("#3C97CE");
 
-                // When BookmarkData is null or empty, the list and empty-message visibility keep
-                // their previous values. On a first empty load, that leaves the list visible with
-                // no message.
+                // When BookmarkData is null or empty, the list is cleared and the empty message is
+                // shown.
                 if (BookmarkData != null && BookmarkData.Count > 0)
                 {
                     BookmarkTypeId = 2;
@@ -173,6 +172,12 @@ namespace StudentApp.ViewModels.BookmarkViewModel
                         ListIsVisible = false;
                         BookMarkListEmptyMessageVisible = true;
                     }
+                }
+                else
+                {
+                    BookmarkListData = new List<BookmarkDataModel>();
+                    ListIsVisible = false;
+                    BookMarkListEmptyMessageVisible = true;
                 }
             }
             catch(Exception exception)
@@ -204,6 +209,12 @@ namespace StudentApp.ViewModels.BookmarkViewModel
                         BookMarkListEmptyMessageVisible = true;
                     }
                 }
+                else
+                {
+                    BookmarkListData = new List<BookmarkDataModel>();
+                    ListIsVisible = false;
+                    BookMarkListEmptyMessageVisible = true;
+                }
             }
             catch(Exception exception)
             {
@@ -224,10 +235,16 @@ namespace StudentApp.ViewModels.BookmarkViewModel
         public async Task reloadBookmarkData()
         {
             DependencyService.Get<ILoaderInterface>().Show("");
-            await Global.GetToken();
+            try
+            {
+                await Global.GetToken();
 
-            BookmarkData = await BookmarkListingDataAccess.CallAPIToGetBookmarkListing();
-            DependencyService.Get<ILoaderInterface>().Hide();
+                BookmarkData = await BookmarkListingDataAccess.CallAPIToGetBookmarkListing();
+            }
+            finally
+            {
+                DependencyService.Get<ILoaderInterface>().Hide();
+            }
 
             // Any type other than 2 is treated as the school tab.
             if (BookmarkTypeId == 2)
@@ -263,14 +280,24 @@ namespace StudentApp.ViewModels.BookmarkViewModel
         }
 
         /// <summary>
-        /// This is async void for Command. If RefreshBookmarkList throws, IsRefreshing stays true
-        /// and the exception is rethrown on the UI context.
+        /// This is async void for Command. If RefreshBookmarkList throws, the exception is logged
+        /// and IsRefreshing is reset.
         /// </summary>
         public async void RefreshAction()
         {
             IsRefreshing = true;
-            await RefreshBookmarkList();
-            IsRefreshing = false;
+            try
+            {
+                await RefreshBookmarkList();
+            }
+            catch (Exception exception)
+            {
+                Helpers.LoggerHelper.LogException(exception);
+            }
+            finally
+            {
+                IsRefreshing = false;
+            }
         }
     }
 }
