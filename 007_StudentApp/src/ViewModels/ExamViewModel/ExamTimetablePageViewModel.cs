@@ -130,8 +130,8 @@ namespace StudentApp.ViewModels.ExamViewModel
         }
 
         /// <summary>
-        /// Filters to exams dated now or later and marks the Upcoming tab as selected. ExamItems
-        /// must already be loaded, or the Where call throws on null. This method has no catch.
+        /// Filters to exams dated now or later and marks the Upcoming tab as selected. If ExamItems
+        /// is not loaded yet, the empty label is shown. This method has no catch.
         /// </summary>
         public void UpcomingAction()
         {
@@ -141,7 +141,7 @@ namespace StudentApp.ViewModels.ExamViewModel
 
             // The comparison uses local DateTime.Now, so an exam earlier today counts as past as
             // soon as its start time has passed.
-            ExamItemsFilterData = ExamItems.Where((i) => i.ExamDate >= DateTime.Now).ToList();
+            ExamItemsFilterData = ExamItems?.Where((i) => i.ExamDate >= DateTime.Now).ToList();
 
             // The empty state swaps the list for the localized "no data" label, so only one of the
             // two is ever visible.
@@ -211,7 +211,7 @@ namespace StudentApp.ViewModels.ExamViewModel
                 foreach(ExamTimetableDataModel model in ExamItems)
                 {
                     // When the server is sending English SeatLocationInExamRoom, add the needed translated texts
-                    model.SeatLocationInExamRoom = model.SeatLocationInExamRoom
+                    model.SeatLocationInExamRoom = model.SeatLocationInExamRoom?
                         .Replace("Col", string.Format(AppResources.ExamTimetable_ColTitle))
                         .Replace("Row", string.Format(AppResources.ExamTimetable_RowTitle));
                 }
