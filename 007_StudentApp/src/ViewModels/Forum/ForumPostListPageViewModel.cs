@@ -215,6 +215,7 @@ namespace StudentApp.ViewModels.Forum
             catch (Exception ex)
             {
                 LoggerHelper.LogException(ex);
+                DependencyService.Get<ILoaderInterface>().Hide();
             }
         }
 
