@@ -431,6 +431,7 @@ namespace StudentApp.ViewModels.HomeworkViewModel
             }
             catch (Exception e)
             {
+                DependencyService.Get<ILoaderInterface>().Hide();
                 LoggerHelper.LogException(e);
             }
 
@@ -440,6 +441,7 @@ namespace StudentApp.ViewModels.HomeworkViewModel
         {
             try
             {
+                var quizList = Homeworkdata?.QuizList;
                 await Global.GetToken();
                 // This refresh path fetches homework only. Unlike ReloadData, it makes no quiz or
                 // messaging call.
@@ -449,6 +451,7 @@ namespace StudentApp.ViewModels.HomeworkViewModel
                     // A null response leaves HomeworkListData and the tab lists as they were.
                     return;
                 }
+                Homeworkdata.QuizList = quizList ?? new List<HomeworkListD>();
                 HomeworkListData = Homeworkdata.HomeworkList;
 
                 if (checkWhichTabIsSelected == 1)
