@@ -86,9 +86,8 @@ namespace StudentApp.ViewModels.HomeworkViewModel
                 DocumentDesc = studentComments;
                 DocumentFileName = homeListSelectedItem.Submission.SubmissionFileName;
                 fileName = homeListSelectedItem.Submission.SubmissionFileName;
-                // An empty SubmissionData is replaced by a single space; Convert.FromBase64String
-                // ignores whitespace, so " " decodes to an empty array rather than throwing.
-                // contents is then non-null, so OnShowFile takes the local branch.
+                // An empty SubmissionData leaves contents null, so OnShowFile fetches the file from
+                // the server instead.
                 string tempString = "";
                 if (!string.IsNullOrEmpty(homeListSelectedItem.Submission.SubmissionData))
                 {
@@ -99,7 +98,7 @@ namespace StudentApp.ViewModels.HomeworkViewModel
                     tempString = " ";
                 }
                 UTF8Encoding utf8EncodingObj = new UTF8Encoding();
-                contents = Convert.FromBase64String(tempString);
+                contents = string.IsNullOrEmpty(homeListSelectedItem.Submission.SubmissionData) ? null : Convert.FromBase64String(tempString);
 
                 ShowFileCommand = new Command(OnShowFile);
             }
