@@ -263,6 +263,9 @@ namespace StudentApp.ViewModels.LessonPlansViewModel
             // recalculated.
             await SaveLessonPlan();
 
+            if (LessonDetailDataModel == null)
+                return;
+
             // Progress is recalculated from the model returned by the save, so the just-viewed
             // item is counted.
             Progress = (LessonDetailDataModel.ViewCount * 100) / LessonDetailDataModel.ContentCount;
