@@ -28,6 +28,7 @@ namespace StudentApp.ViewModels.Messages
             set
             {
                 _listOfMessages = value;
+                OnPropertyChanged(nameof(ListOfMessages));
             }
         }
 
