@@ -25,7 +25,7 @@ namespace StudentApp.ViewModels.MessagesViewModel
         private ObservableCollection<Models.Messages> _messagesModel = new ObservableCollection<Models.Messages>();
 
         /// <summary>
-        /// Opening by name and id first tries the cached conversations, matching on name only; with
+        /// Opening by name and id first tries the cached conversations, matching on recipient id; with
         /// no match the conversation has no messages until ConversationsListAction loads them.
         /// </summary>
         public ChatViewModel(string name, long ID)
@@ -37,7 +37,7 @@ namespace StudentApp.ViewModels.MessagesViewModel
             {
                 foreach (var conv in Global.CachedListOfConversations)
                 {
-                    if (conv.RecipientName == name)
+                    if (conv.RecipientId == ID)
                     {
                         _currentConversationSelectedModel = conv;
                         ObservableCollection<Models.Messages> messagesTemp = new ObservableCollection<Models.Messages>(conv.Messages);
@@ -223,13 +223,14 @@ namespace StudentApp.ViewModels.MessagesViewModel
                 // This flag is set so the dashboard reloads next time and picks up the new unread
                 // counts.
                 Global.ShouldRefreshDashboard = true;
-                // The loader is hidden only on success; if a call throws, the exception is only
-                // logged.
+                // The loader is hidden on success and also when a call throws; the exception is
+                // only logged.
                 DependencyService.Get<ILoaderInterface>().Hide();
             }
             catch (Exception ex)
             {
                 LoggerHelper.LogException(ex);
+                DependencyService.Get<ILoaderInterface>().Hide();
             }
 
         }
@@ -280,6 +281,7 @@ namespace StudentApp.ViewModels.MessagesViewModel
             catch (Exception ex)
             {
                 LoggerHelper.LogException(ex);
+                DependencyService.Get<ILoaderInterface>().Hide();
             }
         }
     }

@@ -90,14 +90,14 @@ namespace StudentApp.ViewModels.MessagesViewModel
                     ListViewIsVisible = true;
                     LabelIsVisible = false;
                     // Cached photos are reused only when the cached and new lists have the same
-                    // length, matched by recipient name; otherwise every photo is reloaded.
+                    // length, matched by recipient id; otherwise every photo is reloaded.
                     if (Global.CachedListOfConversations.Count == response.Count)
                     {
                         foreach (var newConv in response)
                         {
                             foreach (var cachedConv in Global.CachedListOfConversations)
                             {
-                                if (cachedConv.RecipientName == newConv.RecipientName)
+                                if (cachedConv.RecipientId == newConv.RecipientId)
                                 {
                                     newConv.UserImage = cachedConv.UserImage;
                                     break;
