@@ -136,9 +136,9 @@ namespace StudentApp.ViewModels.MessagesViewModel
 
                 ListViewIsVisible = true;
                 LabelIsVisible = false;
-                // The cached groups are reused when their total count equals the response count,
-                // e.g. groups of 3 and 5 match a response of 8, whatever the search phrase.
-                if (Global.CachedListOfPeople.Count > 0)
+                // The cached groups are reused when no search phrase is set and their total count
+                // equals the response count, e.g. groups of 3 and 5 match a response of 8.
+                if (string.IsNullOrEmpty(SearchPhrase) && Global.CachedListOfPeople.Count > 0)
                 {
                     var count = 0;
                     foreach (var p in Global.CachedListOfPeople)
@@ -149,6 +149,7 @@ namespace StudentApp.ViewModels.MessagesViewModel
                     {
                         ListOfPeople = Global.CachedListOfPeople;
                         DependencyService.Get<ILoaderInterface>().Hide();
+                        OnPropertyChanged("ListOfPeople");
                         return;
                     }
                 }
@@ -196,6 +197,7 @@ namespace StudentApp.ViewModels.MessagesViewModel
             catch (Exception ex)
             {
                 LoggerHelper.LogException(ex);
+                DependencyService.Get<ILoaderInterface>().Hide();
                 string alertTitle = LocalizationResourceManager.Current["Common_Error"];
                 string alertCancel = LocalizationResourceManager.Current["Common_OK"];
                 await Application.Current.MainPage.DisplayAlert(alertTitle, ex.Message, alertCancel);
