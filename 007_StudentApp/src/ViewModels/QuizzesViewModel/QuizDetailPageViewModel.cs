@@ -247,7 +247,7 @@ namespace StudentApp.ViewModels.QuizzesViewModel
             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
             {
                 var timeLeft = EndsOnDateTime - DateTime.Now;
-                DisplayTimerString = timeLeft.ToString(@"m\:ss");
+                DisplayTimerString = ((int)timeLeft.TotalMinutes).ToString() + timeLeft.ToString(@"\:ss");
                 if (timeLeft.TotalSeconds > 0)
                     return true;
 
@@ -427,9 +427,8 @@ namespace StudentApp.ViewModels.QuizzesViewModel
         {
             try
             {
-                // Remaining time is taken before StartedOnDateTime is moved. On a timer expiry it
-                // is zero or slightly negative.
-                var timeLeft = EndsOnDateTime - DateTime.Now;
+                // Elapsed time is taken before StartedOnDateTime is moved.
+                var timeTaken = DateTime.Now - StartedOnDateTime;
                 //we decrease one minut to have timetaken more than question.
                 StartedOnDateTime = DateTime.Now.AddMinutes(-1);
                 // Set before any network call, so a failed submit still stops the timer from
@@ -442,14 +441,14 @@ namespace StudentApp.ViewModels.QuizzesViewModel
                 {
                     for (int j = 0; j < QuizDetail.Questions[i].QuizQuestionAnswerUpdated.Count; j++)
                     {
-                        // Every choice receives the same remaining seconds value, not a
+                        // Every choice receives the same elapsed seconds value, not a
                         // per-question time.
-                        QuizDetail.Questions[i].QuizQuestionAnswerUpdated[j].TimeTakenInSeconds = (int)timeLeft.TotalSeconds;
+                        QuizDetail.Questions[i].QuizQuestionAnswerUpdated[j].TimeTakenInSeconds = (int)timeTaken.TotalSeconds;
                         objListQuizQuestionAnswerUpdated.Add(QuizDetail.Questions[i].QuizQuestionAnswerUpdated[j]);
                     }
                 }
 
-                var status = await QuizDataAccess.CallPostQuizSubmitAPI(QuizID, (int)timeLeft.TotalSeconds, objListQuizQuestionAnswerUpdated);
+                var status = await QuizDataAccess.CallPostQuizSubmitAPI(QuizID, (int)timeTaken.TotalSeconds, objListQuizQuestionAnswerUpdated);
                 // Success is known only by an exact, case-sensitive match on this status text.
                 if (status == "quiz Submitted successfully")
                 {
