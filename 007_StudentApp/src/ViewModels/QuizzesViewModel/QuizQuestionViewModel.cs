@@ -431,10 +431,10 @@ namespace StudentApp.ViewModels.QuizzesViewModel
                         {
                             return;
                         }
-                        // Only the first choice's description is compared, exactly and
-                        // case-sensitively, with the typed answer; Result stays false if they
-                        // differ.
-                        if (SingleAnswerText == SelectedQuestion.QuestionChoices[0].ChoiceDescription)
+                        // Each correct choice's description is compared, exactly and
+                        // case-sensitively, with the typed answer; Result stays false if none
+                        // matches.
+                        if (correctanswer.Any(c => SingleAnswerText == c.ChoiceDescription))
                         {
                             Result = true;
                         }
@@ -457,9 +457,9 @@ namespace StudentApp.ViewModels.QuizzesViewModel
                             studentQuestionChoices = studentAnswer.Select(c => c.QuizQuestionChoiceID).ToList();
                         }
 
-                        // SequenceEqual depends on order, so both lists must list choice IDs in
-                        // the same order to match; for example [3,5] and [5,3] count as wrong.
-                        if (correctQuestionChoices.SequenceEqual(studentQuestionChoices))
+                        // Both lists are sorted before SequenceEqual, so order does not matter;
+                        // for example [3,5] and [5,3] match.
+                        if (correctQuestionChoices.OrderBy(c => c).SequenceEqual(studentQuestionChoices.OrderBy(c => c)))
                         {
                             Result = true;
                         }
@@ -577,8 +577,8 @@ namespace StudentApp.ViewModels.QuizzesViewModel
                     // Time taken is the limit minus the rounded seconds left; e.g. a 600 s limit
                     // with 431.6 s left gives 600 - 432 = 168.
                     TimeTakenInSeconds = QuizDetail.TimeLimitationSeconds - int.Parse(totalsec.ToString("0"));
-                    // ts.Minutes drops whole hours, so 1 h 5 min left shows as "05:00".
-                    TimerText = ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
+                    // Whole hours are folded into the minutes, so 1 h 5 min left shows as "65:00".
+                    TimerText = ((int)ts.TotalMinutes).ToString("00") + ":" + ts.Seconds.ToString("00");
                 }
             }
             catch (Exception)
@@ -619,7 +619,7 @@ namespace StudentApp.ViewModels.QuizzesViewModel
                     TimeSpan ts = (QuizDetail.QuizStartTime.AddSeconds(QuizDetail.TimeLimitationSeconds) - DateTime.Now);
                     double totalsec = ts.TotalSeconds;
                     TimeTakenInSeconds = QuizDetail.TimeLimitationSeconds - int.Parse(totalsec.ToString("0"));
-                    TimerText = ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
+                    TimerText = ((int)ts.TotalMinutes).ToString("00") + ":" + ts.Seconds.ToString("00");
                     return true;
                 });
             }
@@ -748,6 +748,8 @@ namespace StudentApp.ViewModels.QuizzesViewModel
             }
             catch (Exception ex)
             {
+                DependencyService.Get<Interfaces.ILoaderInterface>().Hide();
+                _isBusy = false;
             }
         }
 
