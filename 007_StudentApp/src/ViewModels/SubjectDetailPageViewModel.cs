@@ -487,7 +487,7 @@ namespace StudentApp.ViewModels
                     ListViewIsVisible = true;
                     LabelIsVisible = false;
                 }
-                TimeTableData.ForEach(x => x.Heading = "test");
+                TimeTableData.ForEach(x => x.Heading = x[0].DayOfDate);
                 Log.Debug("timetable data mutated as {@Timetable}", TimeTableData);
                 // Raised explicitly as well as through the setter, so bindings refresh after the
                 // headings are mutated.
@@ -538,20 +538,10 @@ namespace StudentApp.ViewModels
                     dayList.AddRange(day);
                     dayList.Heading = dayList[0].DayOfDate;
                     
-                    // Each add is posted to the UI thread, so temp can still be short of days when
-                    // it is assigned and counted below.
-                    await Task.Run(() =>
-                      {
-                          Device.BeginInvokeOnMainThread(() =>
-                          {
-                              temp.Add(dayList);
-                          });
-                      });
+                    temp.Add(dayList);
                 }
                 TimeTableData = temp;
                 OnPropertyChanged(nameof(TimeTableData));
-                // The count is taken after the property change is raised, so it can read fewer
-                // days than later arrive.
                 if (TimeTableData.Count == 0)
                 {
                     if (Type == "3")
