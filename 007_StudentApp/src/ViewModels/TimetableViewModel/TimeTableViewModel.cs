@@ -298,6 +298,9 @@ namespace StudentApp.ViewModels.TimetableViewModel
             catch (Exception ex)
             {
                 LoggerHelper.LogException(ex);
+                this.TimetableListData = new List<TimeTableTable>();
+                ListViewIsVisible = false;
+                LabelIsVisible = true;
                 IsBusy = false;
             }
         }
