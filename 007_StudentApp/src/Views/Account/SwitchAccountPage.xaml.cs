@@ -318,7 +318,23 @@ namespace StudentApp.Views.Account
 
                         await AssignListAsync();
 
-                        ViewModel.SwitchAccount(ViewModel.AccountListData[0]);
+                        try
+                        {
+                            if (ViewModel.AccountListData.Count > 0 && await ViewModel.SwitchAccount(ViewModel.AccountListData[0]))
+                            {
+                                await TokenRegisterAndDeregister();
+
+                                SettingsHelper.CurrentUserUpdated = true;
+                                Global.showAuthenticationAlertOnce = false;
+                                Global.ShouldRefreshDashboard = true;
+                                Global.BaseNavePage = new NavPage();
+                                Application.Current.MainPage = Global.BaseNavePage;
+                            }
+                        }
+                        catch (System.Exception ex)
+                        {
+                            LoggerHelper.LogException(ex);
+                        }
                     }
                     else
                     {
