@@ -74,13 +74,24 @@ namespace StudentApp.Views
             if (SettingsHelper.CurrentUserUpdated)
             {
                 DependencyService.Get<ILoaderInterface>().Show("");
-                await UpdateUserDetails();
-                ViewModel.GetUserDetail();
-                ViewModel.GetSchoolDetail();
-                // Cleared only after both detail reads finish; if UpdateUserDetails throws, the
-                // flag and the loader both stay as they were.
-                SettingsHelper.CurrentUserUpdated = false;
-                DependencyService.Get<ILoaderInterface>().Hide();
+                try
+                {
+                    await UpdateUserDetails();
+                    ViewModel.GetUserDetail();
+                    ViewModel.GetSchoolDetail();
+                    // Cleared only after both detail reads finish; if UpdateUserDetails throws, the
+                    // flag stays as it was.
+                    SettingsHelper.CurrentUserUpdated = false;
+                }
+                catch (Exception)
+                {
+                    ViewModel.GetUserDetail();
+                    ViewModel.GetSchoolDetail();
+                }
+                finally
+                {
+                    DependencyService.Get<ILoaderInterface>().Hide();
+                }
             }
             else
             {
