@@ -149,7 +149,8 @@ namespace StudentApp.Views
             if (Navigation.NavigationStack.Count > 1)
             {
                 Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1]);
-                Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1]);
+                if (Navigation.NavigationStack.Count > 1)
+                    Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1]);
                 Navigation.PopModalAsync();
             }
             else if (Navigation.ModalStack.Count > 0)
