@@ -51,6 +51,7 @@ namespace StudentApp.Views
             catch (Exception ex)
             {
                 Log.Logger.Error(ex, "Splash - Check minimum app version failed!");
+                DependencyService.Get<ILoaderInterface>().Hide();
                 Application.Current.MainPage = new NavigationPage(new FirstPinPage(false));
             }
         }
