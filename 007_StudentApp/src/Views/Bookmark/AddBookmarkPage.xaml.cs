@@ -84,8 +84,8 @@ namespace StudentApp.Views.Bookmark
 
         /// <summary>
         /// Sends the form to the server; an empty status string counts as failure and keeps the
-        /// page open, a non-empty one closes the modal after the alert. Exceptions are only logged,
-        /// with no alert shown.
+        /// page open, a non-empty one closes the modal after the alert. Exceptions are logged, the
+        /// loader is hidden and a generic alert is shown.
         /// </summary>
         public async Task CallAddBookmarkAPI(Dictionary<string, string> dictDict)
         {
@@ -96,8 +96,8 @@ namespace StudentApp.Views.Bookmark
                 var statusString = await AddBookmarkDataAccess.CallAddBookMarkAPI(dictDict);
 
                 // The list is reloaded before the result is checked, so it refreshes even when the
-                // save reported failure; any exception here skips Hide and leaves the loader
-                // showing.
+                // save reported failure; any exception here skips Hide, so the catch block hides
+                // the loader.
                 await bookmarkPage.ViewModel.reloadBookmarkData();
                 DependencyService.Get<ILoaderInterface>().Hide();
 
@@ -123,7 +123,10 @@ namespace StudentApp.Views.Bookmark
             catch (Exception ex)
             {
                 LoggerHelper.LogException(ex);
-
+                DependencyService.Get<ILoaderInterface>().Hide();
+                string okButtonText = LocalizationResourceManager.Current["Common_OK"];
+                string somethingWnetWrongString = LocalizationResourceManager.Current["Common_SomethingWentWrong"];
+                await Application.Current.MainPage.DisplayAlert("", somethingWnetWrongString, okButtonText);
             }
         }
         private bool IsUrlValid(string url)
