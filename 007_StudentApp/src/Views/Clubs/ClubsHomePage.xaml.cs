@@ -35,15 +35,23 @@ namespace StudentApp.Views.Clubs
         }
 
         /// <summary>
-        /// async void because this is a lifecycle override; without a try/catch, an exception from
-        /// the data calls escapes here instead of being logged, and the loader stays visible.
+        /// async void because this is a lifecycle override; an exception from the data calls is
+        /// logged here, and the loader is hidden.
         /// </summary>
         protected override async void OnAppearing()
         {
             base.OnAppearing();
             // Every time the page appears, all three lists are reloaded, including on return from
             // the detail page, so changes made there are picked up.
-            await InitializeDataAsync();
+            try
+            {
+                await InitializeDataAsync();
+            }
+            catch (Exception exc)
+            {
+                Log.Logger.Error(exc, exc.Message);
+                DependencyService.Get<ILoaderInterface>().Hide();
+            }
         }
 
         /// <summary>
