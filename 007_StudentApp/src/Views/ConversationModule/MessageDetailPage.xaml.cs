@@ -49,6 +49,7 @@ namespace StudentApp.Views.ConversationModule
                 }
                 else
                 {
+                    chatList.IsRefreshing = false;
                     var alertTitle = Xamarin.CommunityToolkit.Helpers.LocalizationResourceManager.Current["Common_NoInternetConnection"];
                     var alertCancel = Xamarin.CommunityToolkit.Helpers.LocalizationResourceManager.Current["Common_OK"];
 
@@ -86,6 +87,7 @@ namespace StudentApp.Views.ConversationModule
                 }
                 else 
                 {
+                    chatList.IsRefreshing = false;
                     var alertTitle = Xamarin.CommunityToolkit.Helpers.LocalizationResourceManager.Current["Common_NoInternetConnection"];
                     var alertCancel = Xamarin.CommunityToolkit.Helpers.LocalizationResourceManager.Current["Common_OK"];
 
