@@ -478,6 +478,7 @@ namespace StudentApp.Views
                 StudentApp.SupportingFiles.Global.HideKeyboard.Dismiss();
                 if (Flag)
                 {
+                    DependencyService.Get<ILoaderInterface>().Hide();
                     await Navigation.PopModalAsync();
                 }
                 else
@@ -510,7 +511,11 @@ namespace StudentApp.Views
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                DependencyService.Get<ILoaderInterface>().Hide();
+                RealEntry.Focus();
+            }
         }
 
         private void BtnDummy_Clicked(object sender, EventArgs e)
