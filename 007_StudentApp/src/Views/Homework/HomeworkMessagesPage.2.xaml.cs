@@ -318,7 +318,7 @@ namespace StudentApp.Views.Homework
                         {
                             // The length fits in an int here because it is at most 50,000,000.
                             Byte[] buffer = new Byte[stream.Length];
-                            stream.Read(buffer, 0, (int)stream.Length);
+                            stream.CopyTo(new MemoryStream(buffer));
                             // The type is the text after the last dot, lowercased, so
                             // "Essay.Final.DOCX" gives "docx". A name with no dot gives the whole
                             // name, which the list rejects.
@@ -354,6 +354,7 @@ namespace StudentApp.Views.Homework
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                DependencyService.Get<ILoaderInterface>().Hide();
                 string fileNameError = LocalizationResourceManager.Current["Common_FileNameContainsInvalidChar"];
                 string alertOK = LocalizationResourceManager.Current["Common_OK"];
                 await Application.Current.MainPage.DisplayAlert("", fileNameError, alertOK);
