@@ -394,8 +394,8 @@ namespace StudentApp.Views.Homework
         /// <summary>
         /// Submits in two phases: the comment (with the IDs of kept server files) when the comment
         /// changed or server files were removed, then each new local file one by one. Returns false
-        /// only when a file upload reports a non-numeric message, and those messages are shown
-        /// instead of the comment response.
+        /// when a call throws or a file upload reports a non-numeric message; those messages are
+        /// shown instead of the comment response.
         /// </summary>
         public async Task<Boolean> UploadHomework()
         {
@@ -503,9 +503,9 @@ namespace StudentApp.Views.Homework
 
                 LoggerHelper.LogException(ex);
 
-                // An exception here returns true, so the caller marks the homework submitted and
-                // closes the page even though the upload may not have finished.
-                return true;
+                // An exception here returns false, so the caller leaves the homework unsubmitted
+                // and keeps the page open.
+                return false;
             }
         }
 
