@@ -148,8 +148,8 @@ namespace StudentApp.Views
                         await viewModel.GetItemList();
                     }
 
-                    // If any step throws, the catch below runs and this line is skipped, so the
-                    // loader stays shown and UiIsVisible stays false.
+                    // If any step throws, the catch below runs and this line is skipped; the catch
+                    // then hides the loader and shows the content again.
                     DependencyService.Get<ILoaderInterface>().Hide();
                     viewModel.UiIsVisible = true;
                 }
@@ -169,6 +169,8 @@ namespace StudentApp.Views
             catch (Exception ex)
             {
                 LoggerHelper.LogException(ex);
+                DependencyService.Get<ILoaderInterface>().Hide();
+                viewModel.UiIsVisible = true;
             }
         }
 
