@@ -98,7 +98,7 @@ namespace StudentApp.Views.Quizzes
                     {   // display blank text entry
                         Entry entryText = new Entry
                         {
-                            Text = WebUtility.HtmlDecode((newValue as Question).QuizQuestionAnswerUpdated[0].Answer),
+                            Text = WebUtility.HtmlDecode((newValue as Question).QuizQuestionAnswerUpdated[entryTextTabIndex].Answer),
                             HorizontalOptions = LayoutOptions.Start,
                             VerticalOptions = LayoutOptions.Center,
                             HorizontalTextAlignment = TextAlignment.Center,
