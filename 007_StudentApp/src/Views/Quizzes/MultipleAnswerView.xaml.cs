@@ -28,12 +28,14 @@ namespace StudentApp.Views.Quizzes
         {
             MultipleAnswerView view = (MultipleAnswerView)bindable;
             Models.Question context = newValue as Models.Question;
-            // newValue is cast without a null check, so clearing the binding throws here, outside
-            // the try block.
+            // Clearing the binding leaves nothing to show.
+            if (context == null)
+                return;
             view.Question.Text = System.Net.WebUtility.HtmlDecode(context.QuestionDescription);
 
             int choiceCount = 0;
             bool isChecked;
+            bool answeredCorrectly = true;
             string correctAnswer = "";
             Color checkBoxColor = Color.FromHex("#3C97CE");
             CheckBox.CheckType checkBoxType = CheckBox.CheckType.Material;
@@ -75,9 +77,8 @@ namespace StudentApp.Views.Quizzes
                         {
                             if (choice.isCorrectAnswer)
                             {
-                                // correctAnswerImage is overwritten for every ticked choice, so
-                                // the icon reflects only the last ticked choice in list order, not
-                                // the question as a whole.
+                                // correctAnswerImage set here is replaced after the loop by the
+                                // result for the question as a whole.
                                 view.correctAnswerImage.Source = "checkedQuiz";
                                 checkBoxColor = Color.FromHex("#6CA42D");
                                 checkBoxType = CheckBox.CheckType.Material;
@@ -85,6 +86,7 @@ namespace StudentApp.Views.Quizzes
                             else
                             {
                                 view.correctAnswerImage.Source = "cancel";
+                                answeredCorrectly = false;
                                 checkBoxColor = Color.Red;
                                 checkBoxType = CheckBox.CheckType.Cross;
                             }
@@ -93,6 +95,8 @@ namespace StudentApp.Views.Quizzes
                         else
                         {
                             isChecked = false;
+                            if (choice.isCorrectAnswer)
+                                answeredCorrectly = false;
                         }
 
                         HtmlWebViewSource wvs = new HtmlWebViewSource();
@@ -159,6 +163,7 @@ namespace StudentApp.Views.Quizzes
 
                         choiceCount++;
                     }
+                    view.correctAnswerImage.Source = answeredCorrectly ? "checkedQuiz" : "cancel";
                     view.correctAnswerStack.IsVisible = true;
                     HtmlWebViewSource wvs2 = new HtmlWebViewSource();
                     wvs2.Html = System.Net.WebUtility.HtmlDecode(correctAnswer);
