@@ -85,6 +85,8 @@ namespace StudentApp.Views.Quizzes
 			}
 			catch (System.Exception)
 			{
+				DependencyService.Get<ILoaderInterface>().Hide();
+				_isBusy = false;
 
 			}       
 		}
