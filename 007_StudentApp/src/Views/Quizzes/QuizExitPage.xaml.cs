@@ -53,6 +53,7 @@ namespace StudentApp.Views.Quizzes
             }
             catch (Exception)
             {
+                DependencyService.Get<ILoaderInterface>().Hide();
                 _isBusy = false;
             }
         }
