@@ -38,8 +38,18 @@ namespace StudentApp.Views.Quizzes
             // Reloads on every appearance, so returning from a quiz's modal page refreshes scores
             // and attempts.
             DependencyService.Get<ILoaderInterface>().Show("");
-            await ViewModel.QuizListAction();
-            DependencyService.Get<ILoaderInterface>().Hide();
+            try
+            {
+                await ViewModel.QuizListAction();
+            }
+            catch (Exception ex)
+            {
+                Helpers.LoggerHelper.LogException(ex);
+            }
+            finally
+            {
+                DependencyService.Get<ILoaderInterface>().Hide();
+            }
         }
 
         void BackCommandPopAsync(object sender, EventArgs e)
@@ -87,7 +97,11 @@ namespace StudentApp.Views.Quizzes
                 await ViewModel.QuizListAction();
                 DependencyService.Get<ILoaderInterface>().Hide();
             }
-                catch (Exception){}
+                catch (Exception ex)
+                {
+                    Helpers.LoggerHelper.LogException(ex);
+                    DependencyService.Get<ILoaderInterface>().Hide();
+                }
         }
     }
 }
