@@ -40,22 +40,23 @@ namespace StudentApp.Views.Quizzes
                 if (newValue != null)
                 {
                     control.Question.Text = WebUtility.HtmlDecode((newValue as Question).QuestionDescription);
+                    control.customStack.Children.Clear();
                     // A question with a saved answer is shown read-only with its mark and the
                     // correct answer; otherwise an editable text box is shown.
                     if ((newValue as Question).QuizQuestionAnswer.Count > 0)
                     {
                         control.correctAnswerStack.IsVisible = true;
-                        // Marks the answer right only when the first saved answer equals the first
+                        // Marks the answer right only when the first saved answer equals a correct
                         // choice's text exactly, so a difference in case or spacing counts as
                         // wrong.
-                        if ((newValue as Question).QuizQuestionAnswer[0].Answer == (newValue as Question).QuestionChoices[0].ChoiceDescription)
+                        if ((newValue as Question).QuestionChoices.Exists(c => c.isCorrectAnswer && c.ChoiceDescription == (newValue as Question).QuizQuestionAnswer[0].Answer))
                             control.correctAnswerImage.Source = "checkedQuiz";
                         else
                             control.correctAnswerImage.Source = "cancel";
 
                         control.correctAnswers.Text = (newValue as Question).QuestionChoices[0].ChoiceDescription;
-                        // Children are only added here, never cleared, so setting a new question
-                        // on the same view stacks a second answer row or text box below the first.
+                        // Children are cleared before a new question is shown, so the view holds
+                        // only the answer row or text box of the current question.
                         control.customStack.Children.Add(new Label { Text = $"  {(newValue as Question).QuizQuestionAnswer[0].Answer}  ", FontSize = 18, FontAttributes = FontAttributes.Bold, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.FromHex("#E7EAF2"), VerticalTextAlignment = TextAlignment.Center, HeightRequest = 40, TextColor = Color.FromHex("#575E66") });
                     }
                     else
