@@ -121,10 +121,15 @@ namespace StudentApp.Views.Timetable
                 //Show loader
                 DependencyService.Get<ILoaderInterface>().Show("");
 
-                await ViewModel.RefreshAsync(selectedDate.CurrentDateTime);
-
-                //hide loader
-                DependencyService.Get<ILoaderInterface>().Hide();
+                try
+                {
+                    await ViewModel.RefreshAsync(selectedDate.CurrentDateTime);
+                }
+                finally
+                {
+                    //hide loader
+                    DependencyService.Get<ILoaderInterface>().Hide();
+                }
 
                 (sender as CollectionView).IsEnabled = false;
 
@@ -181,10 +186,15 @@ namespace StudentApp.Views.Timetable
                     //Show loader
                     DependencyService.Get<ILoaderInterface>().Show("");
 
-                    await ViewModel.RefreshDates(ViewModel.SelectedMonthDateTime);
-
-                    //Hide loader
-                    DependencyService.Get<ILoaderInterface>().Hide();
+                    try
+                    {
+                        await ViewModel.RefreshDates(ViewModel.SelectedMonthDateTime);
+                    }
+                    finally
+                    {
+                        //Hide loader
+                        DependencyService.Get<ILoaderInterface>().Hide();
+                    }
                 }
                 else
                 {
@@ -198,9 +208,8 @@ namespace StudentApp.Views.Timetable
             {
                 Log.Error(ex, "TimetablePage: SelectMonth_Disappearing failed - {ErrorMessage}", ex.Message);
                 LoggerHelper.LogException(ex);
-                // Rethrowing from an async void handler sends the exception to the synchronization
-                // context rather than to a caller.
-                throw;
+                // The exception is logged and not rethrown, since an async void handler has no
+                // caller to receive it.
             }
         }
     }
