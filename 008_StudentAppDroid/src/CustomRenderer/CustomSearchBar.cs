@@ -19,11 +19,12 @@ namespace StudentApp.Droid.CustomRenderer
         }
 
         /// <summary>
-        /// Runs on every element property change without calling the base, so each change builds a
+        /// Runs on every element property change after the base handler, so each change builds a
         /// new background drawable and replaces the previous one.
         /// </summary>
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            base.OnElementPropertyChanged(sender, e);
             if (Control != null)
             {
                 var bar_color = Xamarin.Forms.Color.LightGray;
