@@ -78,6 +78,7 @@ namespace MauiHost.Tests
             string text = Teacher("tap grades.png\ntype \"نمره برای همه\" 12\ntap \"نمره آزمون\"\ntap \"ثبت برای همه\"\ntap OK\n"
                 + "tap \"نمره کلاسی\"\ntype نمره 17.5\ntype توضیح \"" + note + "\"\ntap save.png\ntap OK\n"
                 + "tap \"لیست نمرات\"\ntap \"مهدی کریمی\"\ntap \"edit.png #2\"\ntap بله\ntap OK\n"
+                + "tap \"edit.png #2\"\ntype \"پیام خود را وارد کنید:\" 0\ntap بله\ntap OK\n"
                 + "tap \"edit.png #2\"\ntype \"پیام خود را وارد کنید:\" 19\ntap بله\ntap OK\ntap \"Delete.png #1\"\ntap بله\ntap OK\n"
                 + "back\ntap \"پیشرفت تحصیلی\"\ntap \"رتبه در کلاس\"\ntype \"از تاریخ\" " + Today + "\ntap BtnClass", course: "کلاس 702");
             Assert.Contains("نمره 12 برای مهدی کریمی ثبت شد.", text);
@@ -214,15 +215,19 @@ namespace MauiHost.Tests
         public void ExamSheetCreateKeysResultsIntoGradesBook()
         {
             string title = Unique("آزمون تستی");
-            string text = Teacher("tap exam.png\ntype Title \"" + title + "\"\ntype StartTime 11:00\ntype EndTime 10:00\ntype ExamDuration 20\ntype QuestionCount 3\n"
+            string text = Teacher("tap exam.png\ntype Title \"" + title + "\"\ntype StartTime 11:00\ntype EndTime 10:00\ntype ExamDuration 20\ntype QuestionCount x\ntap SaveHomeWork\ntap OK\ntype QuestionCount 3\n"
                 + "tap SaveHomeWork\ntap OK\ntype StartTime 09:00\ntap \"نمره منفی\"\ntap SaveHomeWork\ntap OK\ntap آزمونها\n"
-                + "tap \"keyword.png #2\"\ntap \"1 #1\"\ntap \"2 #2\"\ntap \"4 #3\"\ntap \"بررسی صحت ثبت کلید\"\ntap OK\nback\ntap \"keyword.png #2\"\nback\n"
+                + "tap \"keyword.png #2\"\ntap \"1 #1\"\ntap \"4 #3\"\nback\ntap \"keyword.png #2\"\ntap \"2 #2\"\ntap \"بررسی صحت ثبت کلید\"\ntap OK\nback\ntap \"keyword.png #2\"\nback\n"
                 + "tap \"users.png #3\"\ntap \"detail.png #1\"\nback\ntap \"ثبت نمره از 20\"\ntap بله\ntap OK\n"
                 + "back\ntap \"delete.png #2\"\ntap بله\ntap OK\nback\nback\ntap grades.png\ntap \"لیست نمرات\"\ntap \"سارا احمدی\"");
+            Assert.Contains("تعداد سوالات و مدت آزمون را به صورت عدد وارد کنید.", text);
             Assert.Contains("ساعت شروع باید پیش از ساعت پایان باشد.", text);
             Assert.Contains("آزمون ثبت شد، کلید سوال ها را وارد کنید.", text);
             Assert.Contains("item: 2. | " + Today + " | " + title + " | از ساعت 09:00 الی 10:00 به مدت 20 دقیقه | تعداد سوال 3 و نمره منفی  دارد", text);
             string keys = After(text, "tap \"keyword.png #2\"");
+            string reopened = text.Split("> tap \"keyword.png #2\"")[2];
+            Assert.Contains("item: سوال 2." + Environment.NewLine + "    radio: ( ) 1" + Environment.NewLine + "    radio: ( ) 2" + Environment.NewLine + "    radio: ( ) 3" + Environment.NewLine + "    radio: ( ) 4"
+                + Environment.NewLine + "  item: سوال 3." + Environment.NewLine + "    radio: ( ) 1" + Environment.NewLine + "    radio: ( ) 2" + Environment.NewLine + "    radio: ( ) 3" + Environment.NewLine + "    radio: (o) 4", reopened);
             Assert.Contains("item: سوال 3." + Environment.NewLine + "    radio: ( ) 1" + Environment.NewLine + "    radio: ( ) 2" + Environment.NewLine + "    radio: ( ) 3" + Environment.NewLine + "    radio: (o) 4", keys);
             Assert.Contains("item: 1. | رتبه 1 | سارا احمدی | نمره بدون منفی 75 |  با منفی 75 | تعداد درست : 3", text);
             Assert.Contains("item: 2. | رتبه 2 | علی رضایی | نمره بدون منفی 50", text);
