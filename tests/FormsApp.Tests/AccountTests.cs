@@ -163,6 +163,11 @@ namespace FormsApp.Tests
 
             InOrder(log, "Device registered: ", "\"UserID\":\"5001\"", "User activity: ", "\"LoginName\":\"alice.green\"",
                 "Device deregistered: ", "Device registered: ", "\"UserID\":\"5002\"", "User activity: ", "\"LoginName\":\"ben.hall\"");
+
+            // Deleting the account in use while another stays switches to that one.
+            log = ServerLog(() => text = portal.Run(PortalFixture.SignIn.Concat(AddBen).Concat(new[] { "tap delete_white.png", "tap Yes" }).ToArray()));
+            InOrder(text, "> tap delete_white.png", "> tap Yes", "== LandingPage ==", "Ben Hall");
+            InOrder(log, "Device deregistered: ", "Device registered: ", "\"UserID\":\"5002\"");
         }
 
         [Fact]
