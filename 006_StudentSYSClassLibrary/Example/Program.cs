@@ -6,7 +6,7 @@ using StudentSYS.ClassLibrary;
 namespace StudentSYS.Example
 {
     // The library's example: makes the database afresh from student.sql through DBConn,
-    // then runs each job (L1-L6) on a few records and prints what the DAOs return.
+    // then runs each job on a few records and prints what the DAOs return.
     public class Program
     {
         public static void Main()
@@ -20,7 +20,7 @@ namespace StudentSYS.Example
             CourseDAO courseDAO = new CourseDAO();
             StuCourseDAO stuCourseDAO = new StuCourseDAO();
 
-            Console.WriteLine("L1 students");
+            Console.WriteLine("Students");
             Console.WriteLine("Add S001: " + studentDAO.Add(new Student("S001", "Li Lei", "Class 1", "Maths", "M", "111")));
             Console.WriteLine("Add S002: " + studentDAO.Add(new Student("S002", "Han Meimei", "Class 1", "Physics", "F", "222")));
             Console.WriteLine("Add S003: " + studentDAO.Add(new Student("S003", "Wang Fang", "Class 2", "Maths", "F", "333")));
@@ -31,14 +31,14 @@ namespace StudentSYS.Example
             Print("Select", studentDAO.Select());
             Print("SelectOneds S001", studentDAO.SelectOneds("S001"));
 
-            Console.WriteLine("L2 student login and password");
+            Console.WriteLine("Student login and password");
             Console.WriteLine("Login S001/111: " + studentDAO.Login(new Student { Stuid = "S001", Password = "111" }));
             Console.WriteLine("Login S001/999: " + studentDAO.Login(new Student { Stuid = "S001", Password = "999" }));
             Console.WriteLine("Updatepsd S001 111->abc: " + studentDAO.Updatepsd(new Student { Stuid = "S001", Password = "111" }, "abc"));
             Console.WriteLine("Updatepsd S001 111->xyz: " + studentDAO.Updatepsd(new Student { Stuid = "S001", Password = "111" }, "xyz"));
             Console.WriteLine("Login S001/abc: " + studentDAO.Login(new Student { Stuid = "S001", Password = "abc" }));
 
-            Console.WriteLine("L3 teachers");
+            Console.WriteLine("Teachers");
             Console.WriteLine("Add T01: " + teacherDAO.Add(new Teacher("T01", "Zhang Wei", "t1")));
             Console.WriteLine("Add T02: " + teacherDAO.Add(new Teacher("T02", "Liu Yang", "t2")));
             Console.WriteLine("Add T03: " + teacherDAO.Add(new Teacher("T03", "Chen Jie", "t3")));
@@ -48,7 +48,7 @@ namespace StudentSYS.Example
             Console.WriteLine("SelectOne T02: " + teacher.Teacherid + " " + teacher.Teachername);
             Print("Select", teacherDAO.Select());
 
-            Console.WriteLine("L5 courses");
+            Console.WriteLine("Courses");
             Console.WriteLine("Add 101: " + courseDAO.Add(new Course(101, "Algebra", "T01", 4, "2024-1")));
             Console.WriteLine("Add 102: " + courseDAO.Add(new Course(102, "Mechanics", "T02", 3, "2024-1")));
             Console.WriteLine("Add 103: " + courseDAO.Add(new Course(103, "Geometry", "T01", 2, "2024-2")));
@@ -59,7 +59,7 @@ namespace StudentSYS.Example
             Console.WriteLine("SelectOne 103: " + course.Courseid + " " + course.Coursename + " " + course.Teacherid + " " + course.Coursecredit + " " + course.Term);
             Print("Select", courseDAO.Select());
 
-            Console.WriteLine("L6 enrolment and scores");
+            Console.WriteLine("Enrolment and scores");
             Console.WriteLine("Add S001 101: " + stuCourseDAO.Add(new StuCourse(0, "S001", 101, 0, 1)));
             Console.WriteLine("Add S001 102: " + stuCourseDAO.Add(new StuCourse(0, "S001", 102, 75, 1)));
             Console.WriteLine("Add S002 101: " + stuCourseDAO.Add(new StuCourse(0, "S002", 101, 92, 1)));
@@ -73,7 +73,7 @@ namespace StudentSYS.Example
             Print("StuSelectCourse S002", stuCourseDAO.StuSelectCourse("S002"));
             Print("StuNoSelectCourse S002", stuCourseDAO.StuNoSelectCourse("S002"));
 
-            Console.WriteLine("L4 teacher login, password, courses, students");
+            Console.WriteLine("Teacher login, password, courses, students");
             Console.WriteLine("Login T01/t1: " + teacherDAO.Login(new Teacher { Teacherid = "T01", Password = "t1" }));
             Console.WriteLine("Login T01/no: " + teacherDAO.Login(new Teacher { Teacherid = "T01", Password = "no" }));
             Console.WriteLine("Updatepsd T01 t1->n1: " + teacherDAO.Updatepsd(new Teacher { Teacherid = "T01", Password = "t1" }, "n1"));

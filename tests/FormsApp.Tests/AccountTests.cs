@@ -6,7 +6,7 @@ using Xunit;
 
 namespace FormsApp.Tests
 {
-    /// <summary>Start, PIN, sign-in and accounts (jobs F01–F07 and F24) through the host, as a student uses them.</summary>
+    /// <summary>Start, PIN, sign-in and accounts, with the device registration that follows them, through the host, as a student uses them.</summary>
     [Collection("Portal")]
     public class AccountTests
     {

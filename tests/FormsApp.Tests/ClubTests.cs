@@ -4,8 +4,8 @@ using Xunit;
 namespace FormsApp.Tests
 {
     /// <summary>
-    /// F21 clubs: the enrolled, available and waiting lists, details, attachment, enrolment and
-    /// the waiting list, as alice.green.
+    /// Clubs: the enrolled, available and waiting lists, details, attachment, enrolment and the
+    /// waiting list, as alice.green.
     /// </summary>
     [Collection("Portal")]
     public class ClubTests

@@ -5,7 +5,7 @@ using Xunit;
 namespace FormsApp.Tests
 {
     /// <summary>
-    /// F17 forum, F18 events, F19 news, F20 bookmarks and F22 recent activity.
+    /// Forum, events, news, bookmarks and recent activity.
     /// </summary>
     [Collection("Portal")]
     public class CommunityTests

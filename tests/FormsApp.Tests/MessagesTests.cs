@@ -5,7 +5,7 @@ using Xunit;
 namespace FormsApp.Tests
 {
     /// <summary>
-    /// F16: conversations, a new conversation with a contact, sending, and a message's attachment.
+    /// Messages: conversations, a new conversation with a contact, sending, and a message's attachment.
     /// </summary>
     [Collection("Portal")]
     public class MessagesTests

@@ -7,8 +7,8 @@ using Xunit;
 namespace FormsApp.Tests
 {
     /// <summary>
-    /// F10 exams, F11 timetable, F12 subjects, F13 attendance, F14 behaviour, F15 reports and
-    /// F23 lesson plans, each from the dashboard (or recent activity) as alice.green.
+    /// Exams, timetable, subjects, attendance, behaviour, reports and lesson plans, each from the
+    /// dashboard (or recent activity) as alice.green.
     /// </summary>
     [Collection("Portal")]
     public class SchoolRecordTests

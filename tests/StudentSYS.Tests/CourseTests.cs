@@ -8,7 +8,7 @@ namespace StudentSYS.Tests
     public class CourseTests : FreshDatabase
     {
         [Fact]
-        public void L5_AddUpdateDeleteAndSelectCourses()
+        public void AddUpdateDeleteAndSelectCourses()
         {
             CourseDAO dao = new CourseDAO();
 

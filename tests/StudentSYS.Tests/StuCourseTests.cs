@@ -9,7 +9,7 @@ namespace StudentSYS.Tests
     public class StuCourseTests : FreshDatabase
     {
         [Fact]
-        public void L6_EnrolmentAndScores()
+        public void EnrolmentAndScores()
         {
             new TeacherDAO().Add(new Teacher("T1", "Zhang", "p"));
             new CourseDAO().Add(new Course(101, "Algebra", "T1", 4, "2024-1"));

@@ -10,7 +10,7 @@ namespace StudentSYS.Tests
         private readonly StudentDAO dao = new StudentDAO();
 
         [Fact]
-        public void L1_AddUpdateDeleteAndSelectStudents()
+        public void AddUpdateDeleteAndSelectStudents()
         {
             Assert.True(dao.Add(new Student("S1", "Li", "C1", "Maths", "M", "p1")));
             Assert.True(dao.Add(new Student("S2", "Han", "C1", "Physics", "F", "p2")));
@@ -27,7 +27,7 @@ namespace StudentSYS.Tests
         }
 
         [Fact]
-        public void L2_LoginAndPasswordChange()
+        public void LoginAndPasswordChange()
         {
             dao.Add(new Student("S1", "Li", "C1", "Maths", "M", "old"));
 

@@ -10,7 +10,7 @@ namespace StudentSYS.Tests
         private readonly TeacherDAO dao = new TeacherDAO();
 
         [Fact]
-        public void L3_AddUpdateDeleteAndSelectTeachers()
+        public void AddUpdateDeleteAndSelectTeachers()
         {
             Assert.True(dao.Add(new Teacher("T1", "Zhang", "p1")));
             Assert.True(dao.Add(new Teacher("T2", "Liu", "p2")));
@@ -24,7 +24,7 @@ namespace StudentSYS.Tests
         }
 
         [Fact]
-        public void L4_LoginPasswordCoursesAndStudents()
+        public void LoginPasswordCoursesAndStudents()
         {
             dao.Add(new Teacher("T1", "Zhang", "old"));
             new CourseDAO().Add(new Course(101, "Algebra", "T1", 4, "2024-1"));
