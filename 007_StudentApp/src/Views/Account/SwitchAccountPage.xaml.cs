@@ -140,29 +140,37 @@ namespace StudentApp.Views.Account
 
                 if (confirmResponse)
                 {
-                    if (await ViewModel.SwitchAccount(SelectedAccountData))
-                    {
-
-                        // Runs only after SwitchAccount reports success, so the device is
-                        // re-registered for notifications under the newly selected user before the
-                        // app shell is rebuilt.
-                        await TokenRegisterAndDeregister();
-
-                        // Update slider menu name after user changed
-                        SettingsHelper.CurrentUserUpdated = true;
-                        Global.showAuthenticationAlertOnce = false;
-                        Global.ShouldRefreshDashboard = true;
-                        // A new NavPage is built and made the main page so that every page, the
-                        // slider menu included, is created again for the new user.
-                        Global.BaseNavePage = new NavPage();
-                        Application.Current.MainPage = Global.BaseNavePage;
-
-                    }
+                    await SwitchToAccount(SelectedAccountData);
                 }
             }
             catch (System.Exception ex)
             {
                 LoggerHelper.LogException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Makes the account the current one; on success the app is set up again for that user.
+        /// </summary>
+        async System.Threading.Tasks.Task SwitchToAccount(SwitchAccountListViewModel account)
+        {
+            if (await ViewModel.SwitchAccount(account))
+            {
+
+                // Runs only after SwitchAccount reports success, so the device is
+                // re-registered for notifications under the newly selected user before the
+                // app shell is rebuilt.
+                await TokenRegisterAndDeregister();
+
+                // Update slider menu name after user changed
+                SettingsHelper.CurrentUserUpdated = true;
+                Global.showAuthenticationAlertOnce = false;
+                Global.ShouldRefreshDashboard = true;
+                // A new NavPage is built and made the main page so that every page, the
+                // slider menu included, is created again for the new user.
+                Global.BaseNavePage = new NavPage();
+                Application.Current.MainPage = Global.BaseNavePage;
+
             }
         }
 
@@ -320,15 +328,9 @@ namespace StudentApp.Views.Account
 
                         try
                         {
-                            if (ViewModel.AccountListData.Count > 0 && await ViewModel.SwitchAccount(ViewModel.AccountListData[0]))
+                            if (ViewModel.AccountListData.Count > 0)
                             {
-                                await TokenRegisterAndDeregister();
-
-                                SettingsHelper.CurrentUserUpdated = true;
-                                Global.showAuthenticationAlertOnce = false;
-                                Global.ShouldRefreshDashboard = true;
-                                Global.BaseNavePage = new NavPage();
-                                Application.Current.MainPage = Global.BaseNavePage;
+                                await SwitchToAccount(ViewModel.AccountListData[0]);
                             }
                         }
                         catch (System.Exception ex)
