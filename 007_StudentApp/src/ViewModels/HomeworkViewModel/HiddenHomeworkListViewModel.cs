@@ -443,8 +443,8 @@ namespace StudentApp.ViewModels.HomeworkViewModel
             {
                 var quizList = Homeworkdata?.QuizList;
                 await Global.GetToken();
-                // This refresh path fetches homework only. Unlike ReloadData, it makes no quiz or
-                // messaging call.
+                // Unlike ReloadData, this refresh path makes no quiz call: the quizzes already
+                // listed are kept.
                 Homeworkdata = await HomeworkDataAccess.CallAPIToGetHomeworkListing();
                 if (Homeworkdata == null)
                 {
@@ -452,6 +452,11 @@ namespace StudentApp.ViewModels.HomeworkViewModel
                     return;
                 }
                 Homeworkdata.QuizList = quizList ?? new List<HomeworkListD>();
+                var messaging = await HomeworkDataAccess.IsHomeworkMessagingEnabled();
+                foreach (var homework in Homeworkdata.HomeworkList)
+                {
+                    homework.IsMessagingEnabled = messaging;
+                }
                 HomeworkListData = Homeworkdata.HomeworkList;
 
                 if (checkWhichTabIsSelected == 1)
