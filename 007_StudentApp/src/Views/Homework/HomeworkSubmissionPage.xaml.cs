@@ -467,12 +467,18 @@ namespace StudentApp.Views.Homework
                             var _res = await HomeworkDataAccess.SaveHomeworkFile(this.ViewModel.HomeworkModel.ID.ToString(),
                             this.ViewModel.FilesList[_i].FileData, this.ViewModel.FilesList[_i].FileName);
 
-                            // A numeric reply is taken as a successful upload. Any other non-empty
-                            // reply is treated as an error message, and repeated messages are
-                            // shown once.
+                            // A numeric reply is taken as a successful upload: the file is then
+                            // kept as a server file with that ID, so a submit after another file
+                            // failed does not upload it again. Any other non-empty reply is
+                            // treated as an error message, and repeated messages are shown once.
                             if ((!string.IsNullOrEmpty(_res)) && (!int.TryParse(_res, out int result)) && (!_stringForShow.ToString().Contains(_res)))
                             {
                                 _stringForShow.AppendLine(_res);
+                            }
+                            else if (int.TryParse(_res, out int resourceId))
+                            {
+                                this.ViewModel.FilesList[_i].IsAlreadyUploaded = true;
+                                this.ViewModel.FilesList[_i].HomeworkSubmissionResourceID = resourceId;
                             }
                         }
                     }
