@@ -256,12 +256,21 @@ namespace StudentApp.ViewModels.MessagesViewModel
                     message.MessageDate = DateTimeOffset.Now;
                     message.ShowMessageDetails = true;
 
-                    // The message is shown right away with id 0, before the send call, so it stays
-                    // listed even if sending fails.
+                    // The message is shown right away with id 0, before the send call. If sending
+                    // fails, it is taken out again, the typed text is kept and an alert says so.
                     MessagesModel.Add(message);
 
                     DependencyService.Get<ILoaderInterface>().Show("");
-                    await MessagesDataAccess.CallSendMessageAPI("0", _currentConversationSelectedModel.RecipientId.ToString(), title, NewMessage);
+                    var sent = await MessagesDataAccess.CallSendMessageAPI("0", _currentConversationSelectedModel.RecipientId.ToString(), title, NewMessage);
+                    if (string.IsNullOrEmpty(sent))
+                    {
+                        MessagesModel.Remove(message);
+                        DependencyService.Get<ILoaderInterface>().Hide();
+                        var error = LocalizationResourceManager.Current["Common_SomethingWentWrong"];
+                        var ok = LocalizationResourceManager.Current["Common_OK"];
+                        await Application.Current.MainPage.DisplayAlert("", error, ok);
+                        return;
+                    }
                     // The text box is cleared only after the send call returns, so on failure the
                     // typed text is kept.
                     NewMessage = "";

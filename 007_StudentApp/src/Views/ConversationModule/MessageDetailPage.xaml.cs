@@ -221,13 +221,21 @@ namespace StudentApp.Views.ConversationModule
                     // In the template, ShowMessageDetails turns on the bubble background, the date
                     // label and the wider bubble margins.
                     messageDetails.ShowMessageDetails = true;
-                    // The bubble is added to the list before the send call. If the call throws,
-                    // the catch below logs it, the bubble stays, and the typed text is kept.
+                    // The bubble is added to the list before the send call. If the send fails,
+                    // the bubble is taken out again, the typed text is kept and an alert says so.
                     ViewModel.MessagesModel.Add(messageDetails);
 
                     //call send message api
-                    await MessagesDataAccess.CallSendMessageAPI("0", ViewModel.CurrentConversationSelectedModel.RecipientId.ToString(), subString, ViewModel.NewMessage);
-                    // NewMessage is cleared only after the send call returns.
+                    var sent = await MessagesDataAccess.CallSendMessageAPI("0", ViewModel.CurrentConversationSelectedModel.RecipientId.ToString(), subString, ViewModel.NewMessage);
+                    if (string.IsNullOrEmpty(sent))
+                    {
+                        ViewModel.MessagesModel.Remove(messageDetails);
+                        var error = Xamarin.CommunityToolkit.Helpers.LocalizationResourceManager.Current["Common_SomethingWentWrong"];
+                        var ok = Xamarin.CommunityToolkit.Helpers.LocalizationResourceManager.Current["Common_OK"];
+                        await DisplayAlert("", error, ok);
+                        return;
+                    }
+                    // NewMessage is cleared only after a send that succeeds.
                     ViewModel.NewMessage = "";
                     OnPropertyChanged("MessagesModel");
                     ViewModel.ScrollListToBottom();
